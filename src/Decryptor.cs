@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Decryptor : MonoBehaviour 
+{
+	public int Size;
+	public byte[] Hash;
+}

@@ -1,0 +1,1 @@
+using UnityEngine;using System.Collections;public class DemoQuestDataSourceBinder:MonoBehaviour{void Start(){QuestManager m=GetComponent<QuestManager>();if(m!=null){m.RegisterDataSource(DemoQuestFundsDataSource.Instance,typeof(DemoQuestHaveFundsTrigger),typeof(DemoQuestEarnFundsRequirement));}}}

@@ -1,0 +1,1 @@
+using UnityEngine;using System;using System.Collections;[Serializable]public class DemoQuestGiveFundsReward:QuestReward{[SerializeField]private int m_fundsToGrant=1;public override void GrantRewards(IConstUserQuest userData){DemoQuestFundsDataSource.Instance.GiveFunds(m_fundsToGrant);}}

@@ -1,0 +1,77 @@
+using UnityEngine;
+
+public class FPS : MonoBehaviour
+{
+
+    private static FPS m_instance = null;
+    public static FPS Instance { get { return m_instance; } }
+    [EnumFlag("MemoryLog")]
+    [SerializeField]
+    MemoryLog m_flags; // bitfield of MemoryLog values
+
+
+    int m_framecount = 0;
+    float m_time = 0;
+    float m_mspf = 0, m_fps = 0;
+    [SerializeField]
+    int m_memInterval = 1;
+
+
+    public enum MemoryLog
+    {
+        Texture = 1 << 0,
+        Mesh = 1 << 1,
+        AudioClip = 1 << 2,
+        Animation = 1 << 3,
+        MonoHeap = 1 << 4,
+        MonoUsed = 1 << 5,
+        TotalAllocated = 1 << 6,
+        TotalReserved = 1 << 7
+    }
+
+    void Start()
+    {
+        // The first FPS to start becomes Instance. Later ones still run but are not reachable
+        // through it.
+        if (m_instance == null)
+        {
+            m_instance = this;
+        }
+    }
+    void Update()
+    {
+        m_framecount++;
+        if (m_framecount == 30)
+        {
+            float secs = Time.realtimeSinceStartup - m_time;
+            // Worked example: 30 frames in 0.5 s gives 0.5 * 1000 / 30 ≈ 16.67 ms per frame and
+            // 1000 / 16.67 ≈ 60 FPS. The first window counts from startup because m_time begins at
+            // 0.
+            m_mspf = secs * 1000 / 30;
+            m_fps = 1000 / m_mspf;
+
+            m_time = Time.realtimeSinceStartup;
+            m_framecount = 0;
+        }
+
+        // m_flags is a bitfield, and any set bit calls CalcMem on every frame.
+        if (m_flags != 0)
+        {
+            m_memInterval++;
+            CalcMem(m_flags);
+            m_memInterval = 0;
+        }
+    }
+
+    public void CalcMem(MemoryLog flags)
+    {
+
+
+    }
+
+    void OnGUI()
+    {
+        GUI.TextArea(new Rect(64, 64, 160, 24), string.Format("FPS: {0:0.00} ({1:0.00}ms)", m_fps, m_mspf));
+    }
+
+}

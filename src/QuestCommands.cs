@@ -1,0 +1,1 @@
+using UnityEngine;using System;using System.Collections;using System.Collections.Generic;public class QuestCommands:ConsoleScript{[ConsoleCommand("GiveFunds")]public void GiveFunds(int value){DemoQuestFundsDataSource.Instance.GiveFunds(value);}[ConsoleCommand("SpendFunds")]public void SpendFunds(int value){DemoQuestFundsDataSource.Instance.SpendFunds(value);}}
