@@ -1,1 +1,1 @@
-using UnityEngine;using System;using System.Collections;using System.Collections.Generic;public class DemoQuestPrintQuestCompletedReward:QuestReward{public override void GrantRewards(IConstUserQuest userData){}}
+using UnityEngine;using System;using System.Collections;using System.Collections.Generic;public class DemoQuestPrintQuestCompletedReward:QuestReward{public override void GrantRewards(IConstUserQuest userData){Debug.Log(string.Format("Quest {0} completed",OwningQuest.name));}}

@@ -44,7 +44,7 @@ public class HSMController : MonoBehaviour
     {
         if (m_stateRoot != null)
         {
-            m_stateRoot.UpdateTransitions(modeFlat: true);
+            m_stateRoot.UpdateTransitions(recursive: true);
             if (m_stateRoot.TransitionPending)
             {
                 // A pending transition drops any exit point set this frame.

@@ -145,14 +145,11 @@ public class HSMState : ScriptableObject, IHitTarget, ILinkPoints, IHSMState
 
     private HSM.IState m_stateLogic;
 
-    /// <summary>
-    /// Always null for this class.
-    /// </summary>
     public HSMStateMethods Methods
     {
         get
         {
-            return null;
+            return new HSMStateMethods(m_stateLogic);
         } 
     }
 

@@ -977,7 +977,7 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 	/// Types that are neither triggers nor requirements are ignored. A source with none of either
 	/// is still polled for ClearPerFrameData.
 	/// </summary>
-	public void RegisterDataSource(IQuestDataSource source, Type[] types)
+	public void RegisterDataSource(IQuestDataSource source, params Type[] types)
 	{
 		m_dataSources.Add(source);
 

@@ -75,7 +75,7 @@ public class StaticDataLoader : MonoBehaviour
 	public string CurrentLoadingStage {
 		get {
 			string name = null;
-			BundleLoadDescriptor descriptor = m_bundles.Find(bp => bp.m_contexts.Contains(m_loadingContext) && bp.m_bundleLoader.Bundle.DownloadState != BundleCache.DownloaderStates.Init
+			BundleLoadDescriptor descriptor = m_bundles.Find(bp => bp.m_contexts.Contains(m_loadingContext) && bp.m_bundleLoader.Bundle.DownloadState != BundleCache.DownloaderStates.WaitForManifest
 				                                               && bp.m_bundleLoader.Bundle.DownloadState != BundleCache.DownloaderStates.Done);
 			if(descriptor != null && (descriptor.m_bundleLoader != null)) {
 				name = descriptor.m_bundleLoader.name;

@@ -32,9 +32,20 @@ namespace UnityEngine
             return m_gameObject.GetComponent<T>();
         }
 
+        public T[] GetComponents<T>()
+        {
+            Component[] found = m_gameObject.GetComponents(typeof(T));
+            T[] result = new T[found.Length];
+            for (int i = 0; i < found.Length; i++)
+            {
+                result[i] = (T)(object)found[i];
+            }
+            return result;
+        }
+
         public T GetComponentInChildren<T>()
         {
-            return (T)(object)m_gameObject.GetComponentInChildren(typeof(T));
+            return m_gameObject.GetComponentInChildren<T>();
         }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
@@ -44,7 +55,7 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>()
         {
-            return m_gameObject.GetComponentsInChildren<T>(false);
+            return m_gameObject.GetComponentsInChildren<T>();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)

@@ -25,6 +25,12 @@ namespace UnityEngine
             Write(LogType.Error, "[Error] ", message, Environment.StackTrace);
         }
 
+        // Draws nothing: the line is recorded.
+        public static void DrawLine(Vector3 start, Vector3 end, Color color)
+        {
+            Recorder.Add("Debug.DrawLine", start, end, color);
+        }
+
         internal static void LogException(Exception e)
         {
             Write(LogType.Exception, "[Error] ", e.GetType().FullName + ": " + e.Message, e.StackTrace);

@@ -142,6 +142,16 @@ namespace UnityEngine
             return (T)(object)GetComponent(typeof(T));
         }
 
+        public Component[] GetComponents(Type type)
+        {
+            return m_components.FindAll(type.IsInstanceOfType).ToArray();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return (T)(object)GetComponentInChildren(typeof(T));
+        }
+
         public Component GetComponentInChildren(Type type)
         {
             Component[] found = GetComponentsInChildren(type, false);
@@ -153,6 +163,11 @@ namespace UnityEngine
             List<Component> found = new List<Component>();
             CollectInChildren(type, includeInactive, found);
             return found.ToArray();
+        }
+
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)

@@ -14,11 +14,18 @@ namespace UnityEngine
         // Other parts of the stand-in clear their own caches here.
         internal static event Action Resetting;
 
+        // Raised at the start of each frame, for work the engine finishes "on the next frame".
+        internal static event Action FrameStarted;
+
         // Runs one frame: Start for new scripts, then FixedUpdate, Update, coroutines, LateUpdate, OnGUI, and the destroys asked for.
         public static void Frame(float deltaTime)
         {
             s_frame++;
             Time.Advance(deltaTime);
+            if (FrameStarted != null)
+            {
+                FrameStarted();
+            }
             foreach (MonoBehaviour script in s_scripts.ToArray())
             {
                 if (!script.m_started && script.isActiveAndEnabled)

@@ -176,12 +176,12 @@ namespace UnityEngine
             return Vector3.From(N.Vector3.Transform(position.ToNumerics(), inverse));
         }
 
-        public void LookAt(Vector3 worldPosition)
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 direction = worldPosition - position;
             if (direction != Vector3.zero)
             {
-                rotation = Quaternion.LookRotation(direction);
+                rotation = Quaternion.LookRotation(direction, worldUp);
             }
         }
 
