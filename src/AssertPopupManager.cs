@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the failed asserts to show on screen; valid once one is in the scene.
+/// Shows the failed asserts on screen; valid once one is in the scene.
 /// </summary>
 public class AssertPopupManager : MonoBehaviour
 {
@@ -22,5 +22,13 @@ public class AssertPopupManager : MonoBehaviour
 	public void CreateAssertPopup(string message)
 	{
 		m_popups.Add(message);
+	}
+
+	private void OnGUI()
+	{
+		for (int i = 0; i < m_popups.Count; ++i)
+		{
+			GUI.TextArea(new Rect(16, 16 + i * 64, Screen.width - 32, 56), m_popups[i]);
+		}
 	}
 }

@@ -314,7 +314,7 @@ namespace UnityEngine
                 }
                 else
                 {
-                    Transform node = parts[0].Length == 0 ? prefab.transform : prefab.transform.Find(parts[0]);
+                    Transform node = parts[0].Length == 0 ? prefab.transform : prefab.transform.FindChild(parts[0]);
                     Type wanted = parts.Length > 1 ? FindType(parts[1]) : type;
                     found = node == null ? null : typeof(Component).IsAssignableFrom(wanted) ? node.gameObject.GetComponent(wanted) : (Object)node.gameObject;
                 }

@@ -43,11 +43,6 @@ namespace UnityEngine
             return result;
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return m_gameObject.GetComponentInChildren<T>();
-        }
-
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             return m_gameObject.GetComponentsInChildren(type, includeInactive);
@@ -103,7 +98,7 @@ namespace UnityEngine
             m_enabled = value;
         }
 
-        public bool isActiveAndEnabled
+        internal bool isActiveAndEnabled
         {
             get { return m_enabled && m_gameObject.IsLive; }
         }

@@ -55,7 +55,7 @@ namespace UnityEngine
             get { return m_activeSelf; }
         }
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get
             {
@@ -142,7 +142,7 @@ namespace UnityEngine
             return (T)(object)GetComponent(typeof(T));
         }
 
-        public Component[] GetComponents(Type type)
+        internal Component[] GetComponents(Type type)
         {
             return m_components.FindAll(type.IsInstanceOfType).ToArray();
         }

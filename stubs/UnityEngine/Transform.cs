@@ -47,11 +47,6 @@ namespace UnityEngine
             set { m_localRotation = m_parent == null ? value : Quaternion.From(N.Quaternion.Inverse(m_parent.rotation.ToNumerics())) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
 
         private Vector3 lossyScale
         {
@@ -71,15 +66,7 @@ namespace UnityEngine
             get { return rotation * new Vector3(0, 0, 1); }
         }
 
-        public Vector3 up
-        {
-            get { return rotation * new Vector3(0, 1, 0); }
-        }
 
-        public Vector3 right
-        {
-            get { return rotation * new Vector3(1, 0, 0); }
-        }
 
         public Transform parent
         {
@@ -136,7 +123,7 @@ namespace UnityEngine
         }
 
         // Finds a descendant by a path of child names separated by '/', inactive children included.
-        public Transform Find(string name)
+        public Transform FindChild(string name)
         {
             Transform current = this;
             foreach (string part in name.Split('/'))
@@ -157,11 +144,6 @@ namespace UnityEngine
                 current = next;
             }
             return current;
-        }
-
-        public Transform FindChild(string name)
-        {
-            return Find(name);
         }
 
         public Vector3 TransformPoint(Vector3 position)
