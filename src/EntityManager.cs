@@ -327,9 +327,7 @@ public class EntityManager : MonoSingleton<EntityManager>
             EntityController[] entities = PoolTransform.GetComponentsInChildren<EntityController>(true);
             foreach (EntityController entity in entities)
             {
-                // Every pooled entity instance is passed as the "prefab"; lookups only succeed
-                // where the instance is also a pool key.
-                deallocated &= Instance.DeallocateInternal(entity.gameObject, true);
+                deallocated &= Instance.DeallocateInternal(entity.Prefab, true);
             }
         }
 

@@ -158,6 +158,7 @@ public class EntityPoolController
                 {
 	                m_availableEntities--;
 	                UpdateNextFreeIndex();
+	                m_highestActiveCount = Mathf.Max(m_highestActiveCount, ActiveEntityCount);
 
                     entity.SetActive(activate);
                 }

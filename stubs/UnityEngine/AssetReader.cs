@@ -289,7 +289,7 @@ namespace UnityEngine
         }
 
         // {"$ref": path} names another asset of the same source, "#" this file's root, "#Child/Grandchild:Type" an
-        // object inside this prefab; {"$type": ...} is a new sub-asset.
+        // object inside this prefab, "path#Child:Type" one inside another prefab; {"$type": ...} is a new sub-asset.
         private Object ReadReference(JObject data, Type type)
         {
             if (data["$type"] != null)
@@ -299,18 +299,19 @@ namespace UnityEngine
                 return created;
             }
             string path = (string)data["$ref"];
+            int inner = path.IndexOf('#');
             Object found;
-            if (!path.StartsWith("#"))
+            if (inner < 0)
             {
                 found = m_resolve(path, type);
             }
             else
             {
-                string[] parts = path.Substring(1).Split(':');
-                GameObject prefab = m_root as GameObject;
+                string[] parts = path.Substring(inner + 1).Split(':');
+                GameObject prefab = (inner == 0 ? m_root : m_resolve(path.Substring(0, inner), typeof(GameObject))) as GameObject;
                 if ((object)prefab == null)
                 {
-                    found = m_root;
+                    found = inner == 0 ? m_root : null;
                 }
                 else
                 {
