@@ -14,7 +14,7 @@ public class EntityPoolTests : PlayerTest
     public void ManagerPoolsTheModelAndSpawnsGrowsAndRecycles()
     {
         Object.Instantiate(Resources.Load("Pools/EntityManager"));
-        Transform group = EntityManager.PoolTransform.Find("Model Pool/Bullet Group");
+        Transform group = EntityManager.PoolTransform.FindChild("Model Pool/Bullet Group");
         Assert.Equal(2, group.childCount);
         Assert.True(EntityManager.ManagesEntity(Bullet));
 
@@ -22,7 +22,7 @@ public class EntityPoolTests : PlayerTest
         EntityManager.Spawn(Bullet);
         EntityManager.Spawn(Bullet);
         Frames(1);
-        Assert.True(first.activeInHierarchy);
+        Assert.True(first.activeSelf);
         Assert.Equal(new Vector3(1, 2, 3), first.transform.position);
         Assert.Equal(3, group.childCount);
         Assert.Equal(3, EntityManager.GetActiveCount(Bullet));
@@ -119,7 +119,7 @@ public class EntityPoolTests : PlayerTest
         EntityManager.DeallocatePoolModel(model);
         Assert.False(EntityManager.ManagesEntity(Bullet));
         Frames(1);
-        Assert.Null(EntityManager.PoolTransform.Find("Model Pool"));
+        Assert.Null(EntityManager.PoolTransform.FindChild("Model Pool"));
 
         // Async population registers the pool only once every entity exists.
         EntityManager.Instance.BlockAsync = true;
@@ -129,7 +129,7 @@ public class EntityPoolTests : PlayerTest
         EntityManager.Instance.BlockAsync = false;
         Frames(5);
         Assert.True(EntityManager.ManagesEntity(Bullet));
-        Assert.Equal(2, EntityManager.PoolTransform.Find("Model Pool/Bullet Group").childCount);
+        Assert.Equal(2, EntityManager.PoolTransform.FindChild("Model Pool/Bullet Group").childCount);
         Assert.NotNull(EntityManager.Spawn(model.Prefabs[0].PrefabResource.Id, Vector3.zero, Quaternion.identity));
     }
 
@@ -149,6 +149,6 @@ public class EntityPoolTests : PlayerTest
         Assert.True(EntityManager.DeallocateAll());
         Assert.False(EntityManager.ManagesEntity(Bullet));
         Frames(1);
-        Assert.Null(EntityManager.PoolTransform.Find("Rock Group"));
+        Assert.Null(EntityManager.PoolTransform.FindChild("Rock Group"));
     }
 }

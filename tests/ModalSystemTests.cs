@@ -41,7 +41,7 @@ public class ModalSystemTests : PlayerTest
 
     private int ModalLayer
     {
-        get { return m_system.transform.Find("InputBlocker").gameObject.layer; }
+        get { return m_system.transform.FindChild("InputBlocker").gameObject.layer; }
     }
 
     [Fact]
@@ -52,13 +52,13 @@ public class ModalSystemTests : PlayerTest
         Assert.Equal(ModalSystem.ModalState.Invalid, modal.State);
 
         Frames(1);
-        ModalProbe probe = m_system.GetComponentInChildren<ModalProbe>();
+        ModalProbe probe = m_system.gameObject.GetComponentInChildren<ModalProbe>();
         Transform root = probe.transform.parent;
         Assert.Equal("ModalRoot (Dialog(Clone))", root.name);
         Assert.Same(m_system.transform, root.parent);
         Assert.Same(modal, probe.Modal);
         Assert.Equal("hello", probe.Modal.ProvidedShowData);
-        Assert.Equal(ModalLayer, probe.transform.Find("Button").gameObject.layer);
+        Assert.Equal(ModalLayer, probe.transform.FindChild("Button").gameObject.layer);
         Assert.Equal(ModalLayer, root.gameObject.layer);
         Assert.Equal(ModalSystem.ModalState.TransitionOn, modal.State);
 
@@ -96,7 +96,7 @@ public class ModalSystemTests : PlayerTest
         IClientModalInstance screen = ModalSystem.MakeScreenModal(panel, ModalSystem.ModalPriority.Error, null);
 
         Frames(1);
-        Assert.Equal(ModalLayer, panel.transform.Find("Label").gameObject.layer);
+        Assert.Equal(ModalLayer, panel.transform.FindChild("Label").gameObject.layer);
         Assert.Equal(5, m_system.transform.childCount);
         modals.ForEach(ModalSystem.DismissModal);
         ModalSystem.DismissModal(screen);
@@ -116,9 +116,9 @@ public class ModalSystemTests : PlayerTest
         IClientModalInstance modal = ModalSystem.ShowModalDialog(new PrefabResource(prefab), ModalSystem.ModalPriority.Error, data, null);
 
         Frames(1);
-        MessageBox box = m_system.GetComponentInChildren<MessageBox>();
-        Assert.Equal("Oops", box.transform.Find("Title").GetComponent<Text>().text);
-        Assert.Equal("id_error_body", box.transform.Find("Body").GetComponent<Text>().text);
+        MessageBox box = m_system.gameObject.GetComponentInChildren<MessageBox>();
+        Assert.Equal("Oops", box.transform.FindChild("Title").GetComponent<Text>().text);
+        Assert.Equal("id_error_body", box.transform.FindChild("Body").GetComponent<Text>().text);
         Assert.Equal(ModalSystem.ModalState.OnScreen, modal.State);
 
         box.gameObject.SendMessage("OnDismissClicked", null, SendMessageOptions.RequireReceiver);

@@ -59,7 +59,7 @@ public class NestedPrefabTests : PlayerTest
         Assert.Same(holder.transform, parts[0].transform.parent);
         Assert.Equal(new Vector3(-1, 0, 0), parts[0].transform.localPosition);
         Assert.Equal(2.5f, parts[0].m_speed);
-        Assert.Same(parts[0].transform.Find("Tip").gameObject, parts[0].m_target);
+        Assert.Same(parts[0].transform.FindChild("Tip").gameObject, parts[0].m_target);
         Assert.Same(parts[0], parts[1].m_link);
         Assert.Equal(new[] { "pre 0", "reset 2.5" }, parts[0].Calls);
 
@@ -96,10 +96,10 @@ public class NestedPrefabTests : PlayerTest
         NestedPrefabChild child = holder.GetComponent<NestedPrefabController>().ChildInstances[1];
         NestedPart[] parts = Parts(holder);
         GameObject prefab = (GameObject)Resources.Load("Pools/Part");
-        GameObject prefabTip = prefab.transform.Find("Tip").gameObject;
+        GameObject prefabTip = prefab.transform.FindChild("Tip").gameObject;
 
         child.RestoreModification(new[] { Mod("m_target", "-1", prefabTip), Mod("m_link", "2", prefab.GetComponent<NestedPart>()) });
-        Assert.Same(parts[1].transform.Find("Tip").gameObject, parts[1].m_target);
+        Assert.Same(parts[1].transform.FindChild("Tip").gameObject, parts[1].m_target);
         Assert.Same(parts[1], parts[1].m_link);
 
         child.RestoreModification(new[] { Mod("m_target", "", prefabTip), Mod("m_link", "3", prefab.GetComponent<NestedPart>()) });
