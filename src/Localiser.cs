@@ -290,10 +290,11 @@ public sealed class Localiser
 			// formatting always runs.
 			if(retVal != m_invalidString || retVal != stringID)
 			{
-			    // String arguments are replaced in the caller's array by their localised text
-			    // before formatting.
+			    // String arguments are replaced by their localised text in a copy of the array, so
+			    // the caller keeps its IDs for the next lookup.
 			    if( m_settings.EnableArgumentsFetch )
 			    {
+				    args = (object[])args.Clone();
 				    for( int index = 0; index < args.Length; index++ )
 				    {
 					    if( args[index] is string )

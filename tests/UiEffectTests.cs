@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The UI and debug helpers: vertex effects of UI labels, appearance states, the FPS display and gizmo arrows.
+public class UiEffectTests : PlayerTest
+{
+    private static float[] Numbers(string call)
+    {
+        return Regex.Matches(call, @"-?\d+(\.\d+)?(E-?\d+)?").Select(m => float.Parse(m.Value, CultureInfo.InvariantCulture)).ToArray();
+    }
+
+    private static List<UIVertex> Vertices(int count)
+    {
+        List<UIVertex> verts = new List<UIVertex>();
+        for (int i = 0; i < count; i++)
+        {
+            verts.Add(new UIVertex { position = new Vector3(10, 10, 0), color = Color.white });
+        }
+        return verts;
+    }
+
+    [Fact]
+    public void BestFitOutlineShadowsTheTextTowardEachCornerUnderIt()
+    {
+        GameObject label = new GameObject("Label");
+        label.AddComponent<Text>();
+        BestFitOutline outline = label.AddComponent<BestFitOutline>();
+        outline.effectDistance = new Vector2(2, 1);
+        List<UIVertex> verts = Vertices(1);
+
+        outline.ModifyVertices(verts);
+
+        Assert.Equal(new[] { 12f, 11, 12, 9, 8, 11, 8, 9, 10, 10 }, verts.SelectMany(v => new[] { v.position.x, v.position.y }));
+        Assert.Equal(new[] { outline.effectColor, outline.effectColor, outline.effectColor, outline.effectColor, Color.white }, verts.Select(v => v.color));
+    }
+
+    [Fact]
+    public void LetterSpacingSpreadsEachLineAboutItsAlignment()
+    {
+        GameObject label = new GameObject("Label");
+        Text text = label.AddComponent<Text>();
+        text.text = "abc\nde";
+        text.fontSize = 40;
+        text.alignment = TextAnchor.MiddleCenter;
+        label.AddComponent<LetterSpacing>().spacing = 10;
+        List<UIVertex> verts = Vertices(6 * 4);
+
+        label.GetComponent<LetterSpacing>().ModifyVertices(verts);
+
+        // 4 units between letters; the line break's quad stays where it was.
+        Assert.Equal(new[] { 6f, 10, 14, 10, 8, 12 }, Enumerable.Range(0, 6).Select(i => verts[i * 4].position.x));
+        Assert.Equal(6f, verts[3].position.x);
+    }
+
+    [Fact]
+    public void AppearanceStatesClearTheirRivalsApplyTheirParentFirstAndSwapTheirNodes()
+    {
+        Transform button = ((GameObject)Object.Instantiate(Resources.Load("Camera/Appearance"))).transform;
+        GameObject plain = button.Find("Plain").gameObject;
+        GameObject glow = button.Find("Glow").gameObject;
+        UILabelLocalised caption = button.Find("Caption").GetComponent<UILabelLocalised>();
+        Assert.True(plain.activeSelf);
+        Assert.False(caption.enabled);
+
+        button.Find("Selected").GetComponent<UIAppearanceState>().Apply();
+        Assert.False(plain.activeSelf);
+        Assert.True(glow.activeSelf);
+        Assert.True(caption.enabled);
+        Assert.Equal(new[] { "Animation.Rewind(Glow)", "Animation.Play(Glow)" }, Recorder.Calls.Where(c => c.StartsWith("Animation.")));
+
+        button.Find("Pressed").GetComponent<UIAppearanceState>().Apply();
+        Assert.False(glow.activeSelf);
+        Assert.True(caption.enabled);
+
+        button.Find("Selected").GetComponent<UIAppearanceState>().Clear();
+        Assert.False(caption.enabled);
+    }
+
+    [Fact]
+    public void FpsShowsTheFrameRateMeasuredOverEachThirtyFrames()
+    {
+        new GameObject("Stats").AddComponent<FPS>();
+        Frames(29);
+        Assert.Equal("GUI.TextArea((64, 64, 160, 24), FPS: 0.00 (0.00ms))", Recorder.Calls.Last());
+
+        Frames(1);
+        // The first window counts from startup; the two figures are shown rounded to hundredths.
+        float[] shown = Numbers(Recorder.Calls.Last());
+        Assert.InRange(shown[5] * 30 / 1000, 0.0001f, Time.realtimeSinceStartup);
+        Assert.Equal(1000, shown[4] * shown[5], 0.006 * (shown[4] + shown[5]));
+    }
+
+    [Fact]
+    public void ArrowsLieFlatToTheCurrentCameraWithTheirHeadAtTheTarget()
+    {
+        new GameObject("Eye", typeof(Camera)).transform.rotation = Quaternion.Euler(0, 90, 0);
+        GizmosExtensions.DrawArrow(Vector3.zero, new Vector3(0, 0, 10));
+
+        // The camera looks along x: the shaft, its two side rays and the head's barbs all keep x = 0.
+        List<float[]> rays = Recorder.Calls.Select(Numbers).ToList();
+        Assert.Equal(5, rays.Count);
+        Assert.All(rays, ray => Assert.True(ray[0] == 0 && ray[3] == 0));
+        Assert.Equal(new[] { 0f, 0.01f, 0, 0, 0, 10 }, rays[1]);
+        Assert.Equal(new[] { 0f, 0, 10 }, rays[4].Take(3));
+        Assert.Equal(-0.25f * Mathf.Cos(25 * Mathf.Deg2Rad), rays[4][5], 4);
+    }
+}
