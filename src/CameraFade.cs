@@ -295,7 +295,7 @@ public class CameraFade : MonoBehaviour
             Color color = m_material.color;
 
             // if the timer has not run out, calculate the new alpha
-            if (m_timer < m_transitionTime || m_timer == 0 && m_transitionTime == 0)
+            if (m_timer <= m_transitionTime)
             {
                 // With realtime timing the fade keeps running while Time.timeScale is 0.
                 if (UseRealtime)

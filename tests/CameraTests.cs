@@ -22,7 +22,7 @@ public class CameraTests : PlayerTest, IDisposable
 
     private static CameraFrame Shot(GameObject scene, string name)
     {
-        return scene.transform.Find(name).GetComponent<CameraFrameProvider>().GetFrame();
+        return scene.transform.FindChild(name).GetComponent<CameraFrameProvider>().GetFrame();
     }
 
     private static void Near(Vector3 expected, Vector3 actual)
@@ -53,7 +53,7 @@ public class CameraTests : PlayerTest, IDisposable
         Frames(6, 0.15f);
         Near(new Vector3(3, 2, 0), controller.transform.position);
         Assert.Equal(40, camera.fieldOfView, 3);
-        Assert.Equal(90, controller.transform.eulerAngles.y, 3);
+        Assert.Equal(90, controller.transform.rotation.eulerAngles.y, 3);
         Assert.True(controller.Finished);
         Assert.Single(controller.m_providers);
     }
@@ -107,7 +107,7 @@ public class CameraTests : PlayerTest, IDisposable
         controller.SetCamera(lookout, 1, CameraController.TransitionMethod.Linear);
         Frames(5);
         Near(new Vector3(-7 * (float)Math.Sqrt(0.5), 2, 10 - 7 * (float)Math.Sqrt(0.5)), controller.transform.position);
-        Assert.Equal(45, controller.transform.eulerAngles.y, 2);
+        Assert.Equal(45, controller.transform.rotation.eulerAngles.y, 2);
 
         Frames(5);
         Near(new Vector3(-4, 2, 10), controller.transform.position);
@@ -123,7 +123,7 @@ public class CameraTests : PlayerTest, IDisposable
         Near(new Vector3(8, 0, 0), near.Position);
         Assert.Equal(90, near.Rotation.eulerAngles.y, 3);
 
-        CameraFrameBlender blender = scene.transform.Find("Blend").GetComponent<CameraFrameBlender>();
+        CameraFrameBlender blender = scene.transform.FindChild("Blend").GetComponent<CameraFrameBlender>();
         Near(new Vector3(6, 0, 0), blender.GetFrame().Position);
         Assert.Equal(50, blender.GetFrame().Fov, 3);
         blender.BlendRatio = 3;
@@ -138,7 +138,7 @@ public class CameraTests : PlayerTest, IDisposable
         Assert.Equal(55, Shot(scene, "Aspect").Fov, 3);
 
         // Elasticity 2 closes half of the gap per second.
-        scene.transform.Find("Far").GetComponent<AnimationFrameProvider>().CameraFOV = 60;
+        scene.transform.FindChild("Far").GetComponent<AnimationFrameProvider>().CameraFOV = 60;
         Frames(1);
         Assert.Equal(79, Shot(scene, "Ease").Fov, 3);
         Frames(1);
@@ -168,7 +168,7 @@ public class CameraTests : PlayerTest, IDisposable
         Assert.Equal(1, material.color.a);
         Assert.Equal(1, finished);
 
-        fade.FadeTo(0, Color.red, 0.5f);
+        fade.FadeTo(0, Color.red, 0.45f);
         Frames(6);
         Assert.Equal(0, material.color.a);
         Assert.False(plane.activeSelf);

@@ -37,7 +37,7 @@ public class LocalisationTests : PlayerTest, IDisposable
 
     private static string Label(GameObject menu, string name)
     {
-        return menu.transform.Find(name).GetComponent<Text>().text;
+        return menu.transform.FindChild(name).GetComponent<Text>().text;
     }
 
     [Fact]
@@ -68,7 +68,7 @@ public class LocalisationTests : PlayerTest, IDisposable
         Localiser.Instance.SetLanguage("xx");
         Assert.Equal(SystemLanguage.English, Localiser.Instance.CurrentLanguage);
 
-        UILabelLocalised title = menu.transform.Find("Title").GetComponent<UILabelLocalised>();
+        UILabelLocalised title = menu.transform.FindChild("Title").GetComponent<UILabelLocalised>();
         title.enabled = false;
         Localiser.Instance.SetLanguage(SystemLanguage.German);
         Assert.Equal("Main Menu", Label(menu, "Title"));
@@ -99,13 +99,13 @@ public class LocalisationTests : PlayerTest, IDisposable
     {
         Application.systemLanguage = SystemLanguage.German;
         GameObject menu = LoadMenu();
-        menu.transform.Find("Greeting").GetComponent<UILabelLocalised>().SetTextWithArgs("greeting", "hero", 2.5);
+        menu.transform.FindChild("Greeting").GetComponent<UILabelLocalised>().SetTextWithArgs("greeting", "hero", 2.5);
         Assert.Equal("Hallo der Held, du hast 2,5 Münzen", Label(menu, "Greeting"));
         Localiser.Instance.SetLanguage(SystemLanguage.English);
         Assert.Equal("Hello the hero, you have 2.5 coins", Label(menu, "Greeting"));
         Localiser.Instance.SetLanguage(SystemLanguage.German);
 
-        UILabelLocalised level = menu.transform.Find("Level").GetComponent<UILabelLocalised>();
+        UILabelLocalised level = menu.transform.FindChild("Level").GetComponent<UILabelLocalised>();
         level.SetTextIDParametes(3);
         Assert.Equal("Stufe drei", Label(menu, "Level"));
         level.SetTextIDParametes(4);

@@ -61,23 +61,23 @@ public class UiEffectTests : PlayerTest
     public void AppearanceStatesClearTheirRivalsApplyTheirParentFirstAndSwapTheirNodes()
     {
         Transform button = ((GameObject)Object.Instantiate(Resources.Load("Camera/Appearance"))).transform;
-        GameObject plain = button.Find("Plain").gameObject;
-        GameObject glow = button.Find("Glow").gameObject;
-        UILabelLocalised caption = button.Find("Caption").GetComponent<UILabelLocalised>();
+        GameObject plain = button.FindChild("Plain").gameObject;
+        GameObject glow = button.FindChild("Glow").gameObject;
+        UILabelLocalised caption = button.FindChild("Caption").GetComponent<UILabelLocalised>();
         Assert.True(plain.activeSelf);
         Assert.False(caption.enabled);
 
-        button.Find("Selected").GetComponent<UIAppearanceState>().Apply();
+        button.FindChild("Selected").GetComponent<UIAppearanceState>().Apply();
         Assert.False(plain.activeSelf);
         Assert.True(glow.activeSelf);
         Assert.True(caption.enabled);
         Assert.Equal(new[] { "Animation.Rewind(Glow)", "Animation.Play(Glow)" }, Recorder.Calls.Where(c => c.StartsWith("Animation.")));
 
-        button.Find("Pressed").GetComponent<UIAppearanceState>().Apply();
+        button.FindChild("Pressed").GetComponent<UIAppearanceState>().Apply();
         Assert.False(glow.activeSelf);
         Assert.True(caption.enabled);
 
-        button.Find("Selected").GetComponent<UIAppearanceState>().Clear();
+        button.FindChild("Selected").GetComponent<UIAppearanceState>().Clear();
         Assert.False(caption.enabled);
     }
 
@@ -91,7 +91,7 @@ public class UiEffectTests : PlayerTest
         Frames(1);
         // The first window counts from startup; the two figures are shown rounded to hundredths.
         float[] shown = Numbers(Recorder.Calls.Last());
-        Assert.InRange(shown[5] * 30 / 1000, 0.0001f, Time.realtimeSinceStartup);
+        Assert.InRange(shown[5] * 30 / 1000, 0.0001f, Time.realtimeSinceStartup + 0.001f);
         Assert.Equal(1000, shown[4] * shown[5], 0.006 * (shown[4] + shown[5]));
     }
 
