@@ -267,10 +267,10 @@ public class Quest : ScriptableObject, ISerializationCallbackReceiver
         // Duplicate copies triggers, completion and fail requirements and rewards, but not
         // disablers, trigger rewards, identifiers, evaluate modes, ResetOnActivation or the
         // progress count.
-        newQuest.m_triggers = InstantiateElements(m_triggers) as QuestTrigger[];
-        newQuest.m_completeRequirements = InstantiateElements(m_completeRequirements) as QuestCompletionRequirement[];
-        newQuest.m_failRequirements = InstantiateElements(m_failRequirements) as QuestCompletionRequirement[];
-        newQuest.m_rewards = InstantiateElements(m_rewards) as QuestReward[];
+        newQuest.m_triggers = InstantiateElements(m_triggers, newQuest) as QuestTrigger[];
+        newQuest.m_completeRequirements = InstantiateElements(m_completeRequirements, newQuest) as QuestCompletionRequirement[];
+        newQuest.m_failRequirements = InstantiateElements(m_failRequirements, newQuest) as QuestCompletionRequirement[];
+        newQuest.m_rewards = InstantiateElements(m_rewards, newQuest) as QuestReward[];
 
         newQuest.m_metaId = m_metaId;
         // The next element id is copied so later elements added to the copy do not clash with ids
@@ -291,7 +291,7 @@ public class Quest : ScriptableObject, ISerializationCallbackReceiver
     /// QuestElements are ScriptableObjects, so instantiating them this way is fine.
     /// </summary>
     /// <param name="elements">Original source elements to instantiate</param>
-    private static T[] InstantiateElements<T>(T[] elements) where T : QuestElement
+    private static T[] InstantiateElements<T>(T[] elements, Quest owner) where T : QuestElement
     {
         // One shared static buffer is reused to avoid allocations, so this method is not reentrant
         // and not safe to call from several threads at once.
@@ -304,11 +304,10 @@ public class Quest : ScriptableObject, ISerializationCallbackReceiver
             s_elementCache.Clear();
         }
 
-        // Throws on a null array; Instantiate clones each element, but the clone still points to
-        // the original owning quest.
+        // Throws on a null array; each element is cloned and handed to the new owning quest.
         for(int i = 0; i < elements.Length; i ++)
         {
-            s_elementCache.Add(Instantiate(elements[i]) as QuestElement);
+            s_elementCache.Add(elements[i].Duplicate(owner));
         }
 
         // Instantiate returns the base type, and the cache holds QuestElement, so the copy into

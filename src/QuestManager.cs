@@ -396,8 +396,6 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 				}
 			}
 
-			m_hasUpdated = true;
-
 			// On the first successful sync, per-frame changes are cleared so states loaded before
 			// syncing are not reported as changes.
 			if (!m_networkSynced)
@@ -405,6 +403,8 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 		        (this as IQuestDataSource).ClearPerFrameData();
 				m_networkSynced = true;
 			}
+
+			m_hasUpdated = true;
 
             if (!m_pauseAutoPoll)
             {
@@ -808,7 +808,7 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 		m_networkMode = QuestManagerMode.Local;
 
 		//data sources will be added by client base
-		RegisterDataSource(this, new Type[]{ typeof(QuestStateQuestTrigger), typeof(QuestStateQuestRequirement), typeof(QuestFocusedTrigger), typeof(QuestFocusedRequirement) });
+		RegisterDataSource(this, new Type[]{ typeof(QuestStateQuestTrigger), typeof(QuestStateQuestRequirement), typeof(QuestFocusedTrigger), typeof(QuestFocusedRequirement), typeof(QuestCompleteQuestTrigger), typeof(QuestCompleteQuestRequirement) });
 
 		// load quests before networking is synced
 		for (int i = 0; i < m_loadResourcePaths.Length; ++i)
@@ -1252,10 +1252,10 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 						}
 
 						UserQuest userInfo = GetUserDataForQuest(trigger.OwningQuest.UniqueID);
-						// Only quests below Active evaluate triggers, which relies on QuestState
-						// ordering. Remote quests on a client are skipped because the host decides
-						// their state.
-						if (userInfo.State < QuestState.Active && userInfo.ShouldEvaluateElement(trigger.ElementID))
+						// Quests below Active evaluate triggers and disablers, Active quests only their
+						// disablers, which relies on QuestState ordering. Remote quests on a client
+						// are skipped because the host decides their state.
+						if ((userInfo.State < QuestState.Active || (userInfo.State == QuestState.Active && Array.IndexOf(trigger.OwningQuest.Disabler, trigger) >= 0)) && userInfo.ShouldEvaluateElement(trigger.ElementID))
 						{
 							if (trigger.GetCompleted(source, userInfo))
 							{
@@ -1797,7 +1797,7 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 			user = GetUpdateableUserDataForQuest(q);
 		}
 
-		foreach (QuestCompletionRequirement req in q.CompletionRequirements)
+		foreach (QuestCompletionRequirement req in fail ? q.FailRequirements : q.CompletionRequirements)
 		{
 			user.SetElementState(req.ElementID, UserQuest.ElementState.Complete);
 		}
