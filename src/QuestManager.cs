@@ -1252,10 +1252,10 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 						}
 
 						UserQuest userInfo = GetUserDataForQuest(trigger.OwningQuest.UniqueID);
-						// Quests below Active evaluate triggers and disablers, Active quests only their
-						// disablers, which relies on QuestState ordering. Remote quests on a client
-						// are skipped because the host decides their state.
-						if ((userInfo.State < QuestState.Active || (userInfo.State == QuestState.Active && Array.IndexOf(trigger.OwningQuest.Disabler, trigger) >= 0)) && userInfo.ShouldEvaluateElement(trigger.ElementID))
+						// Only quests below Active evaluate triggers, which relies on QuestState
+						// ordering. Remote quests on a client are skipped because the host decides
+						// their state.
+						if (userInfo.State < QuestState.Active && userInfo.ShouldEvaluateElement(trigger.ElementID))
 						{
 							if (trigger.GetCompleted(source, userInfo))
 							{

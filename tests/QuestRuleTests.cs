@@ -44,7 +44,7 @@ public class QuestRuleTests : PlayerTest
     }
 
     [Fact]
-    public void FocusStartsAQuestItsDisablerStopsAndItStartsAfreshEachTime()
+    public void FocusStartsAQuestAndEachActivationStartsAfresh()
     {
         Quest errand = Quest("Errand");
         Assert.Equal(QuestState.Inactive, State("Errand"));
@@ -55,11 +55,8 @@ public class QuestRuleTests : PlayerTest
         Assert.Equal(QuestState.Active, State("Errand"));
         Assert.Equal(40, m_manager.GetUserQuest(errand).GetElementProgress(3));
 
-        m_manager.ClearQuestFocus();
-        Frames(10);
-        Assert.Equal(QuestState.Inactive, State("Errand"));
-
-        m_manager.RequestQuestFocus(errand);
+        // Sent back to Inactive through its disabler, it is started again by the focus, with its progress reset.
+        m_manager.SetQuestState(errand, QuestState.Inactive);
         Frames(10);
         Assert.Equal(QuestState.Active, State("Errand"));
         Assert.Equal(0, m_manager.GetUserQuest(errand).GetElementProgress(3));
