@@ -51,7 +51,7 @@ private static Hashtable makeHashTableFromDictionary(IDictionary temp){Hashtable
 /// GUID kept in PlayerPrefs, created on first use or when the stored value is empty. With cloud on,
 /// the id is set to empty.
 /// </summary>
-public static string GetUserID(bool force=false){string id=string.Empty;if(string.IsNullOrEmpty(m_userId)||force){if(m_useCloud){}else{if(PlayerPrefs.HasKey(c_userIdKey)){id=PlayerPrefs.GetString(c_userIdKey);}else{id=System.Guid.NewGuid().ToString();PlayerPrefs.SetString(c_userIdKey,id);}if(string.IsNullOrEmpty(id)){id=System.Guid.NewGuid().ToString();PlayerPrefs.SetString(c_userIdKey,id);}}m_userId=id;}return m_userId;}
+public static string GetUserID(bool force=false){string id=string.Empty;if(string.IsNullOrEmpty(m_userId)||force){if(UseCloud){}else{if(PlayerPrefs.HasKey(c_userIdKey)){id=PlayerPrefs.GetString(c_userIdKey);}else{id=System.Guid.NewGuid().ToString();PlayerPrefs.SetString(c_userIdKey,id);}if(string.IsNullOrEmpty(id)){id=System.Guid.NewGuid().ToString();PlayerPrefs.SetString(c_userIdKey,id);}}m_userId=id;}return m_userId;}
 /// <summary>
 /// Stamps the table with this device's id and name, the current local time as text, and a fresh
 /// save id. Every save gets a new id, so two saves never match by id, even with equal times. Clears

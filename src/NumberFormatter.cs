@@ -16,11 +16,11 @@ public class NumberFormatter
 	private const string c_simpleNumberNoDecimal = "0";
 	private const string c_simpleNumberNoDecimalGrouped = "0,0";
 	private const string c_decimalNumber1Place = "0.0";
-	private const string c_decimalNumber1PlaceGrouped = "0,0.0";
+	private const string c_decimalNumber1PlaceGrouped = "#,0.0";
 	private const string c_decimalNumber2Place = "0.00";
-	private const string c_decimalNumber2PlaceGrouped = "0,0.00";
+	private const string c_decimalNumber2PlaceGrouped = "#,0.00";
 	private const string c_decimalNumber3Place = "0.000";
-	private const string c_decimalNumber3PlaceGrouped = "0,0.000";
+	private const string c_decimalNumber3PlaceGrouped = "#,0.000";
 
 	/// <summary>
 	/// Picks the .NET custom format string; "0,0" inserts culture group separators and the digits

@@ -72,7 +72,7 @@ namespace UnityJson
                 reader.Read();
                 UJDocument.FindNextValidToken(reader, sm_relevantTokens);
 
-                while (reader.TokenType != UJToken.EndArray)
+                while (reader.TokenType != UJToken.EndArray && reader.TokenType != UJToken.None)
                 {
                     UJEntity entity = UJDocument.Create(reader);
                     m_elements.Add(entity);
@@ -126,7 +126,7 @@ namespace UnityJson
 
                 UJDocument.FindNextValidToken(reader, sm_relevantTokens);
 
-                while (reader.TokenType != UJToken.EndObject)
+                while (reader.TokenType != UJToken.EndObject && reader.TokenType != UJToken.None)
                 {
                     if (reader.TokenType == UJToken.PropertyName)
                     { 
@@ -175,9 +175,8 @@ namespace UnityJson
     {
         public UJFloat(UJReader reader)
         {
-            // Unboxing cast: this assumes the reader boxed the number as float; any other boxed
-            // numeric type makes it throw.
-            m_value = (float)reader.Value;
+            // The reader boxes every float as a double.
+            m_value = System.Convert.ToSingle(reader.Value);
             reader.Read();
         }
 
@@ -202,9 +201,8 @@ namespace UnityJson
     {
         public UJInt(UJReader reader)
         {
-            // Same rule for integers: the boxed value must be exactly int, so a value boxed as
-            // long or big-integer throws.
-            m_value = (int)reader.Value;
+            // The reader boxes every integer as a long; one beyond the int range throws.
+            m_value = System.Convert.ToInt32(reader.Value);
             reader.Read();
         }
 

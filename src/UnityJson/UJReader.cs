@@ -11,13 +11,13 @@ namespace UnityJson
     /// </summary>
     public class UJReader : JsonTextReader
     {
-        public UJReader(TextReader reader) : base(reader) { }
+        public UJReader(TextReader reader) : base(reader) { DateParseHandling = DateParseHandling.None; }
 
         public UJToken TokenType
         {
             get
             {
-                // Tokens without a mapping here (comments, raw, dates, bytes, undefined and so on)
+                // Tokens without a mapping here (comments, raw, bytes, undefined and so on)
                 // read as None and so are skipped as non-values.
                 switch(base.TokenType)
                 {

@@ -119,9 +119,7 @@ namespace UnityJson
         public void WriteValue(float data)
         {
             WriteDelimiter();
-            // Number text comes from TextWriter.Write, so it follows the writer's format provider
-            // and may use a comma decimal separator under some cultures.
-            m_writer.Write(data);
+            m_writer.Write(data.ToString(System.Globalization.CultureInfo.InvariantCulture));
             m_lastToken = UJToken.Float;
         }
 
