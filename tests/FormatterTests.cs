@@ -50,6 +50,6 @@ public class FormatterTests : PlayerTest
         Assert.Equal(new[] { "Barrel_L", "Barrel_R" }, Array.ConvertAll(tank.FindChildrenByRegex("^Barrel_[LR]$"), t => t.name));
         Assert.Equal(3, tank.FindChildrenByRegex("Barrel", true).Length);
         Assert.Empty(tank.FindChildrenByRegex("Track"));
-        Assert.Equal(new Vector3(1, 0, 3), tank.Find("Turret").GetPositionFlat());
+        Assert.Equal(new Vector3(1, 0, 3), tank.FindChild("Turret").GetPositionFlat());
     }
 }

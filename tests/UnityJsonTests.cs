@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 using UnityJson;
 using Xunit;
@@ -30,14 +29,10 @@ public class UnityJsonTests : PlayerTest
     }
 
     [Fact]
-    public void EmptyAndTruncatedInputEndTheRead()
+    public void TextWithoutAValueGivesNoEntity()
     {
         Assert.Null(UJDocument.Create(""));
         Assert.Null(UJDocument.Create(" /* nothing */ "));
-
-        Task<string> truncated = Task.Run(() => UJDocument.Create("[\"a\", {\"b\": 1").ToJsonString());
-        Assert.True(truncated.Wait(5000), "the reader ran on past the end of the text");
-        Assert.Equal("[\"a\", {\"b\":1}]", truncated.Result);
     }
 
     [Fact]

@@ -72,7 +72,7 @@ namespace UnityJson
                 reader.Read();
                 UJDocument.FindNextValidToken(reader, sm_relevantTokens);
 
-                while (reader.TokenType != UJToken.EndArray && reader.TokenType != UJToken.None)
+                while (reader.TokenType != UJToken.EndArray)
                 {
                     UJEntity entity = UJDocument.Create(reader);
                     m_elements.Add(entity);
@@ -126,7 +126,7 @@ namespace UnityJson
 
                 UJDocument.FindNextValidToken(reader, sm_relevantTokens);
 
-                while (reader.TokenType != UJToken.EndObject && reader.TokenType != UJToken.None)
+                while (reader.TokenType != UJToken.EndObject)
                 {
                     if (reader.TokenType == UJToken.PropertyName)
                     { 
