@@ -71,7 +71,7 @@ public abstract class HSMLoadableBase
             }
 
             // Init state to inactive 
-            if (m_owningState.Context.m_stateMachine.gameObject != m_instantiatedLogicRoot)
+            if (m_owningState.Context.m_stateMachine == null || m_owningState.Context.m_stateMachine.gameObject != m_instantiatedLogicRoot)
            {
                m_instantiatedLogicRoot.SetActive(false);
            }
