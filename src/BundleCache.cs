@@ -520,15 +520,15 @@ public class BundleCache : MonoBehaviour
                                 }
                                 else
                                 {
-                                    // Drops the manifest's download handle so the next attempt
-                                    // makes a new request.
-                                    m_manifestKeeper.ClearBundleDownload(Path);
                                      Debug.LogWarning(string.Format(
                                         "Downloading bundle failed: '{0}' Retrying {2}\nError: '{1}'",
                                             Path,
                                             m_downloader.BundleWWW.error ?? "Bundle Download failed, Posibly HTTP 404",
                                             TryCount
                                         ));
+                                    // Drops the manifest's download handle so the next attempt
+                                    // makes a new request.
+                                    m_manifestKeeper.ClearBundleDownload(Path);
                                     State = DownloaderStates.WaitForManifest;
                                 }
                             }

@@ -53,7 +53,7 @@ public class BundlesManifestKeeper : MonoBehaviour {
 
 		[XmlAttribute("version")]
 		public int Version { get { return m_version; } set { m_version = value; } }
-		[XmlAttribute("size", Type=typeof(long))]
+		[XmlAttribute("size")]
 		public int Size { get { return m_size; } set { m_size = value; } }
 		[XmlAttribute("path")]
 		public string Path { get { return m_path; } set { m_path = value; } }
@@ -148,7 +148,7 @@ public class BundlesManifestKeeper : MonoBehaviour {
 
 	public void			ClearBundleDownload(string path) {
 							BundlesManifestKeeper.BundleData data = null;
-							if (m_manifest.BundlesData.TryGetValue(path, out data)) {
+							if (m_manifest.BundlesData.TryGetValue(path.ToLower(), out data)) {
 								BundlesManifestKeeper.BundleUrlContent urlContent = data.BundleUrlContent;
 								if (urlContent.BundleWWW != null)
 								{
@@ -162,7 +162,7 @@ public class BundlesManifestKeeper : MonoBehaviour {
 	public BundleUrlContent	RequestBundleDownload(string path) {
 								BundleUrlContent urlContent = null;
 								BundleData data = null;
-								if (m_manifest.BundlesData.TryGetValue(path, out data)) {
+								if (m_manifest.BundlesData.TryGetValue(path.ToLower(), out data)) {
 									urlContent = data.BundleUrlContent;
 								}
 

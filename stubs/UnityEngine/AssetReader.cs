@@ -302,7 +302,13 @@ namespace UnityEngine
             Object found;
             if (!path.StartsWith("#"))
             {
-                found = m_resolve(path, type);
+                // A component field names a prefab by its path and holds that prefab's component.
+                bool component = typeof(Component).IsAssignableFrom(type);
+                found = m_resolve(path, component ? typeof(GameObject) : type);
+                if (component && (object)found != null)
+                {
+                    found = ((GameObject)found).GetComponent(type);
+                }
             }
             else
             {

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class SceneLoadingTests : BundleTest
+{
+    [Fact]
+    public void SceneBundleProxyLoadsTheLevelAndAdoptsItsIndexedObjects()
+    {
+        Zip("forest", "forest.zip");
+        SceneBundleProxy proxy = ((GameObject)Object.Instantiate(Resources.Load("Bundles/ForestProxy"))).GetComponent<SceneBundleProxy>();
+        GameObject root = null;
+        proxy.Instantiate((sceneRoot, parameters) => root = sceneRoot);
+        Frames(10);
+
+        Assert.Equal("Forest Root", root.name);
+        Assert.Same(proxy.transform, root.transform.parent);
+        Assert.Equal(2, root.transform.childCount);
+        Assert.Equal("Tree", root.transform.GetChild(0).name);
+        Assert.Equal("Rock", root.transform.GetChild(1).name);
+        Assert.Null(GameObject.Find("Clutter"));
+        Assert.True(proxy.BundleDownloaded);
+    }
+
+    [Fact]
+    public void AMissingSceneBundleIsReportedThroughOnErrorAndTheRequestEnds()
+    {
+        List<string> errors = new List<string>();
+        SceneManager.SceneLoadRequest loaded = null;
+        SceneManager.SceneLoadRequest request = new SceneManager.SceneLoadRequest
+        {
+            Description = new SceneDescription { Path = "nowhere.zip", SceneName = "Nowhere" },
+            OnError = (r, error) => errors.Add(error),
+            OnLoaded = r => loaded = r,
+        };
+        SceneManager.Instance.RequestScene(request);
+        Frames(15);
+
+        Assert.Equal(2, errors.Count);
+        Assert.StartsWith("Couldn't open file", errors[0]);
+        Assert.StartsWith("Cannot load requested level.'Nowhere'", errors[1]);
+        Assert.Same(request, loaded);
+        Assert.Null(request.SceneRoot);
+    }
+
+    [Fact]
+    public void StatesSharingASceneLoadItOnceAndTheLastUnloadDestroysIt()
+    {
+        Zip("forest", "shared-forest.zip");
+        HSMStateMachine machine = ((GameObject)Object.Instantiate(Resources.Load("Bundles/ForestMachine"))).GetComponent<HSMStateMachine>();
+        Frames(1);
+        IHSMState other = new HSMStateRT((HSMState)Resources.Load("Bundles/ForestState"), machine.Context);
+        other.LoadInnerScene();
+        Frames(10);
+
+        GameObject root = machine.Root.InstantiatedLogicRoot();
+        Assert.Equal("Forest Root", root.name);
+        Assert.Same(root, other.InstantiatedLogicRoot());
+        Assert.Equal(InnerState.Active, machine.Root.InnerState);
+        Assert.Single(machine.GetComponentsInChildren<SceneBundleProxy>());
+
+        other.Loadable.Unload();
+        Frames(1);
+        Assert.True(root != null);
+        machine.Root.Loadable.Unload();
+        Frames(1);
+        Assert.True(root == null);
+    }
+}
