@@ -34,7 +34,7 @@ public class HsmLoaderTests : PlayerTest
         HSMStateMachine machine = ((GameObject)Object.Instantiate(Resources.Load("Hsm/Preload"))).GetComponent<HSMStateMachine>();
         Frames(1);
         IHSMState work = machine.Root.ActiveStates[0];
-        GameObject logic = machine.transform.Find("WorkLogic").gameObject;
+        GameObject logic = machine.transform.FindChild("WorkLogic").gameObject;
         Assert.Equal(new[] { "Work loaded", "Work enter 0" }, HsmStateMachineTests.Calls);
         Assert.True(logic.activeSelf);
 

@@ -120,7 +120,7 @@ public class HsmStateMachineTests : PlayerTest
     public void MachineRunsLogicThroughEntryAndExitLinksUntilTheRootExits()
     {
         HSMStateMachine machine = StartMachine();
-        HsmWork work = machine.transform.Find("Work").GetComponent<HsmWork>();
+        HsmWork work = machine.transform.FindChild("Work").GetComponent<HsmWork>();
         Assert.Equal(new[] { "Root enter Machine(Clone)", "Work loaded", "Work enter 3" }, Calls);
         Assert.True(work.gameObject.activeSelf);
         Assert.Equal(new[] { 1, 1, 1 }, new[] { work.Updates, work.Fixed, work.Late });
@@ -132,7 +132,7 @@ public class HsmStateMachineTests : PlayerTest
         Assert.Contains("Work exit", Calls);
         Assert.Contains("Rest enter payload", Calls);
         Assert.False(work.gameObject.activeSelf);
-        GameObject restLogic = machine.transform.Find("HsmRest").gameObject;
+        GameObject restLogic = machine.transform.FindChild("HsmRest").gameObject;
         Assert.True(restLogic.activeSelf);
 
         // Messages reach the deepest active state first; the root's logic answers what is left.
@@ -201,7 +201,7 @@ public class HsmStateMachineTests : PlayerTest
     public void StaticStateIsReadFromTheStateRefAndConvertedToTheAskedType()
     {
         HSMStateMachine machine = StartMachine();
-        HsmWork work = machine.transform.Find("Work").GetComponent<HsmWork>();
+        HsmWork work = machine.transform.FindChild("Work").GetComponent<HsmWork>();
 
         Assert.Equal("3", work.Read("speed"));
         Assert.Equal("none", work.Read("missing"));
@@ -220,7 +220,7 @@ public class HsmStateMachineTests : PlayerTest
     public void PausedGroupsAndMachinesStopUpdatesAndTransitions()
     {
         HSMStateMachine machine = StartMachine();
-        HsmWork work = machine.transform.Find("Work").GetComponent<HsmWork>();
+        HsmWork work = machine.transform.FindChild("Work").GetComponent<HsmWork>();
 
         HSMStateMachine.Pause(HSMStateMachine.Group.Player, true);
         Frames(2);
@@ -246,7 +246,7 @@ public class HsmStateMachineTests : PlayerTest
     public void StopExitsTheTreeAndResetForgetsItSoStartEntersAgain()
     {
         HSMStateMachine machine = StartMachine();
-        HsmWork work = machine.transform.Find("Work").GetComponent<HsmWork>();
+        HsmWork work = machine.transform.FindChild("Work").GetComponent<HsmWork>();
 
         machine.StopMachine();
         Assert.Equal(new[] { "Work exit", "Root exit" }, Calls.GetRange(3, Calls.Count - 3));
