@@ -26,6 +26,18 @@ public class QuestNetworkTests : PlayerTest
         return manager;
     }
 
+    // A host whose Gather quest has 40 funds of progress and the focus.
+    private static QuestManager HostWithGatherFocused()
+    {
+        QuestManager host = LoadScene(QuestManagerMode.GameHost);
+        host.NewPlayerJoined();
+        Frames(10);
+        DemoQuestFundsDataSource.Instance.GiveFunds(40);
+        Frames(10);
+        host.RequestQuestFocus(Quest("Gather"));
+        return host;
+    }
+
     private static BitStream Write(QuestManager host)
     {
         BitStream stream = new BitStream();
@@ -46,12 +58,7 @@ public class QuestNetworkTests : PlayerTest
     [Fact]
     public void ClientFollowsTheHostsQuests()
     {
-        QuestManager host = LoadScene(QuestManagerMode.GameHost);
-        host.NewPlayerJoined();
-        Frames(10);
-        DemoQuestFundsDataSource.Instance.GiveFunds(40);
-        Frames(10);
-        host.RequestQuestFocus(Quest("Gather"));
+        QuestManager host = HostWithGatherFocused();
         BitStream first = Write(host);
         // With no players to echo the sync id, the next write ends the round, so a change starts the next one.
         Write(host);
@@ -93,12 +100,7 @@ public class QuestNetworkTests : PlayerTest
     [Fact]
     public void ClientLeavesRemoteQuestsToTheHostAndStopsAtAQuestItDoesNotKnow()
     {
-        QuestManager host = LoadScene(QuestManagerMode.GameHost);
-        host.NewPlayerJoined();
-        Frames(10);
-        DemoQuestFundsDataSource.Instance.GiveFunds(40);
-        Frames(10);
-        host.RequestQuestFocus(Quest("Gather"));
+        QuestManager host = HostWithGatherFocused();
         BitStream written = Write(host);
 
         Player.Reset();

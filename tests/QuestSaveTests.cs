@@ -43,6 +43,18 @@ public class QuestSaveTests : PlayerTest
         return QuestManager.Instance.LoadedQuests.Find(q => q.name == name);
     }
 
+    // Saves a scene whose Gather quest has 40 funds of progress and the focus.
+    private QuestManager SaveWithGatherFocused()
+    {
+        QuestManager manager = LoadScene();
+        Frames(10);
+        DemoQuestFundsDataSource.Instance.GiveFunds(40);
+        Frames(10);
+        manager.RequestQuestFocus(Quest("Gather"));
+        manager.StoreQuestUserData();
+        return manager;
+    }
+
     private QuestManager LoadScene()
     {
         Object.Instantiate(Resources.Load("Quests/Scene"));
@@ -54,12 +66,7 @@ public class QuestSaveTests : PlayerTest
     [Fact]
     public void SavedProgressComesBackInAFreshWorld()
     {
-        QuestManager manager = LoadScene();
-        Frames(10);
-        DemoQuestFundsDataSource.Instance.GiveFunds(40);
-        Frames(10);
-        manager.RequestQuestFocus(Quest("Gather"));
-        manager.StoreQuestUserData();
+        QuestManager manager = SaveWithGatherFocused();
 
         Player.Reset();
         EmptyPurse();
@@ -85,12 +92,7 @@ public class QuestSaveTests : PlayerTest
     [Fact]
     public void ClearedQuestsAndRemoteQuestsDoNotComeBackFromTheSave()
     {
-        QuestManager manager = LoadScene();
-        Frames(10);
-        DemoQuestFundsDataSource.Instance.GiveFunds(40);
-        Frames(10);
-        manager.RequestQuestFocus(Quest("Gather"));
-        manager.StoreQuestUserData();
+        QuestManager manager = SaveWithGatherFocused();
         manager.RemoveQuest(Quest("Gather"), true);
 
         Player.Reset();
