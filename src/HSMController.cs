@@ -47,8 +47,10 @@ public class HSMController : MonoBehaviour
             m_stateRoot.UpdateTransitions(recursive: true);
             if (m_stateRoot.TransitionPending)
             {
-                // A pending transition drops any exit point set this frame.
+                // The root exits as a whole, keeping the exit point taken for ExitPoint.
+                m_stateRoot.LastExitPoint = m_stateRoot.PendingExitPoint;
                 m_stateRoot.PendingExitPoint = null;
+                m_stateRoot.StateExit();
             }
         }
 

@@ -153,9 +153,20 @@ public class HSMState : ScriptableObject, IHitTarget, ILinkPoints, IHSMState
         } 
     }
 
+    private HSMUpdateFlags m_updateFlags;
     public HSMUpdateFlags UpdateFlags
     {
-        get { return HSMUpdateFlags.None; }
+        get { return m_updateFlags; }
+        // The flags are ORed into every ancestor, so a parent updates whenever a descendant needs
+        // that update kind.
+        set
+        {
+            m_updateFlags = value;
+            if (ParentState != null)
+            {
+                ((HSMState)ParentState).UpdateFlags |= m_updateFlags;
+            }
+        }
     }
 
     public Type LogicType
@@ -204,6 +215,19 @@ public class HSMState : ScriptableObject, IHitTarget, ILinkPoints, IHSMState
         set
         {
             m_stateLogic = value;
+            HSMStateMethods methods = Methods;
+            if (methods.StateUpdate != null)
+            {
+                UpdateFlags |= HSMUpdateFlags.Normal;
+            }
+            if (methods.StateFixedUpdate != null)
+            {
+                UpdateFlags |= HSMUpdateFlags.Fixed;
+            }
+            if (methods.StateLateUpdate != null)
+            {
+                UpdateFlags |= HSMUpdateFlags.Late;
+            }
             if (m_stateLogic != null)
             {
                 m_stateLogic.BindToState(this);

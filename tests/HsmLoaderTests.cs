@@ -1,6 +1,15 @@
 using UnityEngine;
 using Xunit;
 
+public class HsmFlow : HSMStateBehaviour
+{
+    public override bool StateExit()
+    {
+        HsmStateMachineTests.Calls.Add("Flow exit");
+        return true;
+    }
+}
+
 public class HsmLoaderTests : PlayerTest
 {
     public HsmLoaderTests()
@@ -26,6 +35,16 @@ public class HsmLoaderTests : PlayerTest
         Assert.Equal(new[] { "Work exit", "Rest enter payload" }, HsmStateMachineTests.Calls.GetRange(2, 2));
         Assert.False(work);
         Assert.NotNull(Object.FindObjectOfType<HsmRest>());
+    }
+
+    [Fact]
+    public void AChildsOwnUpdatesEndTheFlowAtTheRootsExit()
+    {
+        // Work asks for Done on its second update; Done links to the root's own exit.
+        Object.Instantiate(Resources.Load("Hsm/FlowLoader"));
+        Frames(4);
+        Assert.Equal(new[] { "Work loaded", "Work enter 0", "Work exit", "Flow exit" }, HsmStateMachineTests.Calls);
+        Assert.Equal(0, Object.FindObjectOfType<HSMController>().ExitPoint);
     }
 
     [Fact]
