@@ -43,16 +43,14 @@ public static partial class HSMExtensions {
     }
 
 	/// <summary>
-	/// Reuses a proxy child of the same name under the scene proxy root, so states sharing one
-	/// scene reference share one clone.
+	/// Reuses the proxy child named after the scene under the scene proxy root, so states sharing
+	/// one scene share one clone.
 	/// </summary>
 	public static void CreateSceneProxyRootIfNecessary(this IHSMState state)
     {
         if (state.SceneReference != null)
         {
-			// The lookup uses the reference's object name while a new clone is named after
-			// SceneData.SceneName; when the two differ, each call clones again.
-			Transform proxyInstance = state.Context.m_sceneProxyRoot.FindChild(state.SceneReference.name);
+			Transform proxyInstance = state.Context.m_sceneProxyRoot.FindChild(state.SceneReference.SceneData.SceneName);
 			if( proxyInstance == null )
 			{
                 GameObject sceneClone = UnityEngine.Object.Instantiate(state.SceneReference.gameObject) as GameObject;

@@ -46,23 +46,23 @@ public class SceneLoadingTests : BundleTest
     [Fact]
     public void StatesSharingASceneLoadItOnceAndTheLastUnloadDestroysIt()
     {
+        // The machine's root and its child share the scene Forest through the proxy SharedForest.
         Zip("forest", "shared-forest.zip");
         HSMStateMachine machine = ((GameObject)Object.Instantiate(Resources.Load("Bundles/ForestMachine"))).GetComponent<HSMStateMachine>();
-        Frames(1);
-        IHSMState other = new HSMStateRT((HSMState)Resources.Load("Bundles/ForestState"), machine.Context);
-        other.LoadInnerScene();
         Frames(10);
 
+        IHSMState child = machine.Root.ActiveStates[0];
         GameObject root = machine.Root.InstantiatedLogicRoot();
         Assert.Equal("Forest Root", root.name);
-        Assert.Same(root, other.InstantiatedLogicRoot());
-        Assert.Equal(InnerState.Active, machine.Root.InnerState);
+        Assert.Same(root, child.InstantiatedLogicRoot());
+        Assert.Equal(InnerState.Active, child.InnerState);
         Assert.Single(machine.GetComponentsInChildren<SceneBundleProxy>());
 
-        other.Loadable.Unload();
+        child.RequestExit(0);
         Frames(1);
+        Assert.Equal(InnerState.Inactive, child.InnerState);
         Assert.True(root != null);
-        machine.Root.Loadable.Unload();
+        machine.StopMachine();
         Frames(1);
         Assert.True(root == null);
     }
