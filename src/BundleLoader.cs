@@ -107,11 +107,12 @@ public class BundleLoader : MonoBehaviour, IAssetBundle
     }
 
     /// <summary>
-    /// Drops only the local reference; the cache entry's count is not decremented.
+    /// Hands the reference back to the cache, so the next Load requests the bundle afresh.
     /// </summary>
     public void ReleaseBundle()
     {
         Unload();
+        BundleCache.ReleaseBundle(m_bundle);
         m_bundle = null;
     }
     #endregion

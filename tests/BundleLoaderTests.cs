@@ -63,4 +63,18 @@ public class BundleLoaderTests : BundleTest
         Frames(2);
         Assert.True(prefab == null);
     }
+
+    [Fact]
+    public void BundleLoaderReleasedAndLoadedAgainGivesTheBundlesAssets()
+    {
+        Zip("items", "again.zip");
+        BundleLoader loader = new GameObject("Again").AddComponent<BundleLoader>();
+        loader.BundleData = new BundleDescription { Path = "again.zip" };
+        loader.Load();
+        Frames(10);
+        loader.ReleaseBundle();
+        loader.Load();
+        Frames(10);
+        Assert.Equal("sharp", (((IAssetBundle)loader).Load("notes") as TextAsset)?.text);
+    }
 }
