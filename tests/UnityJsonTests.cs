@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityJson;
 using Xunit;
@@ -56,18 +57,26 @@ public class UnityJsonTests : PlayerTest
     }
 
     [Fact]
-    public void FloatsAreWrittenAsJsonNumbersUnderAnyCulture()
+    public void NumbersAreWrittenAsJsonNumbersUnderAnyCulture()
     {
         CultureInfo culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        CultureInfo.CurrentCulture = new CultureInfo("sv-SE");
         try
         {
-            string json = UJDocument.Create("{\"speed\": 1.5, \"turn\": [0.25]}").ToJsonString();
-            Assert.Equal("{\"speed\":1.5, \"turn\":[0.25]}", json);
+            string json = UJDocument.Create("{\"speed\": 1.5, \"turn\": [0.25, -3]}").ToJsonString();
+            Assert.Equal("{\"speed\":1.5, \"turn\":[0.25, -3]}", json);
         }
         finally
         {
             CultureInfo.CurrentCulture = culture;
         }
+    }
+
+    [Fact]
+    public void CutShortDocumentGivesWhatItHolds()
+    {
+        Task<UJEntity> read = Task.Run(() => UJDocument.Create("[{\"a\": 1"));
+        Assert.True(read.Wait(5000));
+        Assert.Equal("[{\"a\":1}]", read.Result.ToJsonString());
     }
 }

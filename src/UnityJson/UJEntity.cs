@@ -47,8 +47,8 @@ namespace UnityJson
     }
 
     /// <summary>
-    /// Reads elements until EndArray. FindNextValidToken stops on EndArray, so tokens that are
-    /// neither values nor EndArray are skipped.
+    /// Reads elements until EndArray or the end of input. FindNextValidToken stops on EndArray, so
+    /// tokens that are neither values nor EndArray are skipped.
     /// </summary>
     public class UJArray : UJEntity
     {
@@ -72,7 +72,7 @@ namespace UnityJson
                 reader.Read();
                 UJDocument.FindNextValidToken(reader, sm_relevantTokens);
 
-                while (reader.TokenType != UJToken.EndArray)
+                while (reader.TokenType != UJToken.EndArray && reader.TokenType != UJToken.None)
                 {
                     UJEntity entity = UJDocument.Create(reader);
                     m_elements.Add(entity);
@@ -100,8 +100,8 @@ namespace UnityJson
     }
 
     /// <summary>
-    /// Reads property/value pairs until EndObject; the delimiter set also stops on PropertyName so
-    /// each name is read before its value.
+    /// Reads property/value pairs until EndObject or the end of input; the delimiter set also stops
+    /// on PropertyName so each name is read before its value.
     /// </summary>
     public class UJObject : UJEntity
     {
@@ -126,7 +126,7 @@ namespace UnityJson
 
                 UJDocument.FindNextValidToken(reader, sm_relevantTokens);
 
-                while (reader.TokenType != UJToken.EndObject)
+                while (reader.TokenType != UJToken.EndObject && reader.TokenType != UJToken.None)
                 {
                     if (reader.TokenType == UJToken.PropertyName)
                     { 

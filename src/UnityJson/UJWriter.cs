@@ -126,7 +126,7 @@ namespace UnityJson
         public void WriteValue(int data)
         { 
             WriteDelimiter();
-            m_writer.Write(data);
+            m_writer.Write(data.ToString(System.Globalization.CultureInfo.InvariantCulture));
             m_lastToken = UJToken.Integer;
         }
 
