@@ -720,7 +720,7 @@ public class EntityManager : MonoSingleton<EntityManager>
 
     private void RecycleInternal(GameObject instance)
     {
-        if (instance == null) Debug.Log("Ciemna dupa");
+        if (instance == null) { Debug.Log("Ciemna dupa"); return; }
 
         // Objects without an EntityController are not pooled, so they are destroyed instead.
         EntityController ec = instance.GetComponent<EntityController>();

@@ -5,6 +5,7 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
 {
     private const string c_prefabResourcePathFormat = "Prefabs/Managers/{0}";
     private static T      m_Instance = null;
+    private bool          m_initialised = false;
     public static bool Initialized { get { return m_Instance != null; } }
     public static T SimpleInstance
     {
@@ -43,7 +44,8 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
 	                    }
 	                }
                 }
-                if (m_Instance != null)
+                // One made here and woken has already run Init in its Awake.
+                if (m_Instance != null && !m_Instance.m_initialised)
                 {
                     m_Instance.Init();
                 }
@@ -58,6 +60,7 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
         {
             m_Instance = this as T;
             m_Instance.Init();
+            m_initialised = true;
         }
         else if(m_Instance != this)
         {

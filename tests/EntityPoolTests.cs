@@ -151,4 +151,21 @@ public class EntityPoolTests : PlayerTest
         Frames(1);
         Assert.Null(EntityManager.PoolTransform.FindChild("Rock Group"));
     }
+
+    [Fact]
+    public void ManagerMadeOnDemandFromItsPrefabPoolsOnce()
+    {
+        Transform manager = EntityManager.PoolTransform.parent;
+        Assert.Equal("EntityManager", manager.name);
+        Assert.Equal(1, manager.childCount);
+        Assert.Equal(4, EntityManager.PoolTransform.GetChild(0).GetChild(0).childCount);
+    }
+
+    [Fact]
+    public void RecyclingNothingOnlyLogs()
+    {
+        EntityManager.Spawn(Bullet);
+        EntityManager.Recycle(null);
+        Assert.Contains("Ciemna dupa", Log);
+    }
 }
