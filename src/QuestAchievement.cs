@@ -19,7 +19,7 @@ public class QuestAchievement : Quest
     {
         get
         {
-            // Null or empty when no achievement id is set in the asset.
+            // Empty when no achievement id is set in the asset.
             return m_achievementID;
         }
     }

@@ -75,4 +75,16 @@ public class QuestSocialTests : PlayerTest
         Assert.Equal(40, PlatformProgress()["ach.gather"]);
         Assert.Equal(QuestState.Complete, manager.GetQuestState(Quest("Celebrate")));
     }
+
+    [Fact]
+    public void AnAchievementWithoutASocialIdIsPolledOnceSynced()
+    {
+        Social.localUser.Authenticate(null);
+        QuestManager manager = LoadScene();
+        manager.AddQuest((Quest)Resources.Load("Quests/Badge"));
+        manager.SynchronizeToSocialPlatform();
+        DemoQuestFundsDataSource.Instance.GiveFunds(40);
+        Frames(10);
+        Assert.DoesNotContain(Log, l => l.Contains("Exception"));
+    }
 }

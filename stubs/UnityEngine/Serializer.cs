@@ -76,7 +76,7 @@ namespace UnityEngine
             return RuntimeHelpers.GetUninitializedObject(type);
         }
 
-        // Gives every serialized array, list and serializable-class field a value, so none is null.
+        // Gives every serialized string ("" as Unity does), array, list and serializable-class field a value, so none is null.
         internal static void InitFields(object target)
         {
             InitFields(target, 0);
@@ -91,7 +91,11 @@ namespace UnityEngine
                     continue;
                 }
                 Type type = field.FieldType;
-                if (type.IsArray)
+                if (type == typeof(string))
+                {
+                    field.SetValue(target, "");
+                }
+                else if (type.IsArray)
                 {
                     field.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
                 }
