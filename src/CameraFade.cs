@@ -294,8 +294,8 @@ public class CameraFade : MonoBehaviour
         {
             Color color = m_material.color;
 
-            // if the timer has not run out, calculate the new alpha
-            if (m_timer <= m_transitionTime)
+            // if the timer has not run out (a zero-time fade takes its one step), calculate the new alpha
+            if (m_timer < m_transitionTime || m_timer == 0 && m_transitionTime == 0)
             {
                 // With realtime timing the fade keeps running while Time.timeScale is 0.
                 if (UseRealtime)

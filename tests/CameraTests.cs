@@ -176,6 +176,17 @@ public class CameraTests : PlayerTest, IDisposable
     }
 
     [Fact]
+    public void AFadeWhoseStepsLandOnItsTimeFinishesOnce()
+    {
+        CameraFade fade = Load("Camera/Fade").GetComponent<CameraFade>();
+        int finished = 0;
+        fade.FadeFinished = () => finished++;
+        fade.FadeTo(1, Color.black, 0.25f);
+        Frames(4, 0.125f);
+        Assert.Equal(1, finished);
+    }
+
+    [Fact]
     public void InterpValueTintsInColourBelowItsBoundaryAndOutColourAboveAndStopsAFade()
     {
         GameObject fadeCamera = Load("Camera/Fade");
