@@ -154,7 +154,7 @@ public sealed class Localiser
 	}
 	
 	/// <summary>
-	/// Unsupported languages fall back to the default. Loaded tables are reloaded for the new
+	/// Unsupported languages fall back to the default. Tables asked for are reloaded for the new
 	/// language, and listeners run after the reload.
 	/// </summary>
 	public void SetLanguage(SystemLanguage language)
@@ -236,9 +236,9 @@ public sealed class Localiser
 			// Newest table goes first, so its strings take precedence over earlier tables for the
 			// same ID.
 			m_stringTables.Insert(0, table);
-
-			m_loadedTableNames.Add(tableName);
 		}
+		// A missing table is recorded too, so a language change asks for it again.
+		m_loadedTableNames.Add(tableName);
 	}
 
 	public void ClearStringtables()

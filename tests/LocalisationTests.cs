@@ -95,6 +95,17 @@ public class LocalisationTests : PlayerTest, IDisposable
     }
 
     [Fact]
+    public void ATableMissingInOneLanguageComesBackWithALanguageThatHasIt()
+    {
+        Localiser localiser = Localiser.Instance;
+        localiser.LoadLanguageStringTable("Extra");
+        localiser.SetLanguage(SystemLanguage.German);
+        Assert.Equal("quit", localiser.GetString("quit"));
+        localiser.SetLanguage(SystemLanguage.English);
+        Assert.Equal("Leave", localiser.GetString("quit"));
+    }
+
+    [Fact]
     public void ArgumentsAreLocalisedAndFormattedInTheLanguagesCultureAndIdPatternsTakeParameters()
     {
         Application.systemLanguage = SystemLanguage.German;
