@@ -142,11 +142,13 @@ public class DebugUtils
 	public static void LogDebug(string format, params object[] parameters)
 	{
 		string debugMessage = string.Format(format, parameters);
+		Log(LogLevel.Debug, debugMessage);
 	}
 
 	[Conditional("ENABLE_DEBUG_LOG")]
 	public static void LogDebug(string message)
 	{
+		Log(LogLevel.Debug, message);
 	}
 
 
@@ -154,11 +156,13 @@ public class DebugUtils
 	public static void LogWarn(string format, params object[] parameters)
 	{
 		string debugMessage = string.Format(format, parameters);
+		Log(LogLevel.Warning, debugMessage);
 	}
 
 	[Conditional("ENABLE_DEBUG_LOG")]
 	public static void LogWarn(string message)
 	{
+		Log(LogLevel.Warning, message);
 	}
 
 
@@ -166,11 +170,13 @@ public class DebugUtils
 	public static void LogError(string format, params object[] parameters)
 	{
 		string debugMessage = string.Format(format, parameters);
+		Log(LogLevel.Error, debugMessage);
 	}
 
 	[Conditional("ENABLE_DEBUG_LOG")]
 	public static void LogError(string message)
 	{
+		Log(LogLevel.Error, message);
 	}
 
 
@@ -178,11 +184,13 @@ public class DebugUtils
 	public static void LogFatal(string format, params object[] parameters)
 	{
 		string debugMessage = string.Format(format, parameters);
+		Log(LogLevel.Fatal, debugMessage);
 	}
 
 	[Conditional("ENABLE_DEBUG_LOG")]
 	public static void LogFatal(string message)
 	{
+		Log(LogLevel.Fatal, message);
 	}
 
 	[Conditional("ENABLE_DEBUG_LOG")]
@@ -197,14 +205,19 @@ public class DebugUtils
 		{
 		case ReportLevel.ErrorWarningDebug:
 		{
+			LogToSink(logLevel, message);
 			break;
 		}
 		case ReportLevel.ErrorWarning:
 		{
+			if(logLevel >= LogLevel.Warning)
+				LogToSink(logLevel, message);
 			break;
 		}
 		case ReportLevel.Error:
 		{
+			if(logLevel >= LogLevel.Error)
+				LogToSink(logLevel, message);
 			break;
 		}
 		}

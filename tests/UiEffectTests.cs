@@ -6,9 +6,20 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The UI and debug helpers: vertex effects of UI labels, appearance states, the FPS display and gizmo arrows.
-public class UiEffectTests : PlayerTest
+// The UI and debug helpers: vertex effects of UI labels, appearance states, the FPS display, the debug log and gizmo
+// arrows.
+public class UiEffectTests : PlayerTest, System.IDisposable
 {
+    // The debug log's settings are statics of the game: back to their defaults.
+    void System.IDisposable.Dispose()
+    {
+        DebugUtils.Level = DebugUtils.ReportLevel.Error;
+        DebugUtils.DebugLogOverride = true;
+        DebugUtils.IsConsoleLogEnabled = false;
+        DebugUtils.IsBufferLogEnabled = false;
+        Dispose();
+    }
+
     private static float[] Numbers(string call)
     {
         return Regex.Matches(call, @"-?\d+(\.\d+)?(E-?\d+)?").Select(m => float.Parse(m.Value, CultureInfo.InvariantCulture)).ToArray();
@@ -93,6 +104,28 @@ public class UiEffectTests : PlayerTest
         float[] shown = Numbers(Recorder.Calls.Last());
         Assert.InRange(shown[5] * 30 / 1000, 0.0001f, Time.realtimeSinceStartup + 0.001f);
         Assert.Equal(1000, shown[4] * shown[5], 0.006 * (shown[4] + shown[5]));
+    }
+
+    [Fact]
+    public void DebugLogReachesTheConsoleAndTheBufferAtTheLevelsTheReportLevelAdmits()
+    {
+        new GameObject("Console").AddComponent<ConsoleScript>();
+        DebugUtils.DebugLogOverride = false;
+        DebugUtils.Level = DebugUtils.ReportLevel.ErrorWarning;
+        DebugUtils.IsConsoleLogEnabled = true;
+        DebugUtils.IsBufferLogEnabled = true;
+        int buffered = new DebugUtils().BufferLog.Length;
+
+        DebugUtils.LogDebug("hidden {0}", 1);
+        DebugUtils.LogWarn("careful {0}", 2);
+        DebugUtils.LogFatal("broken");
+        DebugUtils.Level = DebugUtils.ReportLevel.None;
+        DebugUtils.LogError("silenced");
+
+        // Each line is "<UTC time> - <message>".
+        string[] lines = new DebugUtils().BufferLog.Substring(buffered).Split(System.Environment.NewLine, System.StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(new[] { "careful 2", "broken" }, lines.Select(line => line.Substring(line.IndexOf(" - ") + 3)));
+        Assert.Equal(lines, Log);
     }
 
     [Fact]
