@@ -65,8 +65,37 @@ public class FPS : MonoBehaviour
 
     public void CalcMem(MemoryLog flags)
     {
+        // One line per set flag: the asset kinds sum the runtime size of every loaded object of
+        // that type, the others are the profiler's heap figures.
+        if ((flags & MemoryLog.Texture) != 0)
+            LogObjectsMem(MemoryLog.Texture, typeof(Texture));
+        if ((flags & MemoryLog.Mesh) != 0)
+            LogObjectsMem(MemoryLog.Mesh, typeof(Mesh));
+        if ((flags & MemoryLog.AudioClip) != 0)
+            LogObjectsMem(MemoryLog.AudioClip, typeof(AudioClip));
+        if ((flags & MemoryLog.Animation) != 0)
+            LogObjectsMem(MemoryLog.Animation, typeof(Animation));
+        if ((flags & MemoryLog.MonoHeap) != 0)
+            LogMem(MemoryLog.MonoHeap, Profiler.GetMonoHeapSize());
+        if ((flags & MemoryLog.MonoUsed) != 0)
+            LogMem(MemoryLog.MonoUsed, Profiler.GetMonoUsedSize());
+        if ((flags & MemoryLog.TotalAllocated) != 0)
+            LogMem(MemoryLog.TotalAllocated, Profiler.GetTotalAllocatedMemory());
+        if ((flags & MemoryLog.TotalReserved) != 0)
+            LogMem(MemoryLog.TotalReserved, Profiler.GetTotalReservedMemory());
+    }
 
+    void LogObjectsMem(MemoryLog kind, System.Type type)
+    {
+        long size = 0;
+        foreach (Object obj in Resources.FindObjectsOfTypeAll(type))
+            size += Profiler.GetRuntimeMemorySize(obj);
+        LogMem(kind, size);
+    }
 
+    void LogMem(MemoryLog kind, long bytes)
+    {
+        Debug.Log(string.Format("{0}: {1} bytes", kind, bytes));
     }
 
     void OnGUI()

@@ -6,8 +6,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The UI and debug helpers: vertex effects of UI labels, appearance states, the FPS display, the debug log and gizmo
-// arrows.
+// The UI and debug helpers: vertex effects of UI labels, appearance states, the FPS display and its memory log, the
+// debug log and gizmo arrows.
 public class UiEffectTests : PlayerTest, System.IDisposable
 {
     // The debug log's settings are statics of the game: back to their defaults.
@@ -104,6 +104,19 @@ public class UiEffectTests : PlayerTest, System.IDisposable
         float[] shown = Numbers(Recorder.Calls.Last());
         Assert.InRange(shown[5] * 30 / 1000, 0.0001f, Time.realtimeSinceStartup + 0.001f);
         Assert.Equal(1000, shown[4] * shown[5], 0.006 * (shown[4] + shown[5]));
+    }
+
+    [Fact]
+    public void FpsLogsTheMemoryOfEachKindItsFlagsName()
+    {
+        Object.Instantiate(Resources.Load("Camera/Stats"));
+        new Mesh { vertices = new Vector3[4], triangles = new int[6] };
+        Frames(1);
+
+        // 4 vertices of 12 bytes and 6 indices of 4.
+        Assert.Equal(2, Log.Count);
+        Assert.Equal("Mesh: 72 bytes", Log[0]);
+        Assert.Matches(@"^MonoUsed: [1-9]\d* bytes$", Log[1]);
     }
 
     [Fact]

@@ -17,6 +17,12 @@ namespace UnityEngine
         private string m_name = string.Empty;
         internal bool m_destroyed;
 
+        // The engine holds every object made or loaded until it is destroyed (Resources.FindObjectsOfTypeAll).
+        public Object()
+        {
+            Resources.Hold(this);
+        }
+
         public string name
         {
             get { return GetName(); }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's rendering: Camera, Shader, Material, Mesh, MeshFilter, Renderer, RenderTexture and Graphics, which record what they are asked.
+// Stand-in for Unity's rendering: Camera, Shader, Material, Mesh, MeshFilter, Renderer, Texture, RenderTexture and Graphics, which record what they are asked.
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
@@ -141,7 +141,11 @@ namespace UnityEngine
     {
     }
 
-    public sealed class RenderTexture : Object
+    public class Texture : Object
+    {
+    }
+
+    public sealed class RenderTexture : Texture
     {
     }
 

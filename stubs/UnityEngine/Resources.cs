@@ -30,10 +30,24 @@ namespace UnityEngine
     {
         private static readonly string[] s_extensions = { ".prefab", ".asset", ".txt", ".xml", ".json", ".bytes" };
         private static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
+        private static readonly List<Object> s_held = new List<Object>();
 
         static Resources()
         {
             Player.Resetting += s_cache.Clear;
+            Player.Resetting += s_held.Clear;
+        }
+
+        internal static void Hold(Object obj)
+        {
+            s_held.Add(obj);
+        }
+
+        // Every object of the type that the engine holds, in the scene or not: made or loaded, and not destroyed.
+        public static Object[] FindObjectsOfTypeAll(Type type)
+        {
+            s_held.RemoveAll(o => o.m_destroyed);
+            return s_held.FindAll(type.IsInstanceOfType).ToArray();
         }
 
         private static string Root
