@@ -1,13 +1,14 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The UI and debug helpers: vertex effects of UI labels, appearance states, the FPS display and its memory log, the
-// debug log and gizmo arrows.
+// The UI and debug helpers: vertex effects of UI labels, a camera's image effects, appearance states, the FPS display
+// and its memory log, the debug log and gizmo arrows.
 public class UiEffectTests : PlayerTest, System.IDisposable
 {
     // The debug log's settings are statics of the game: back to their defaults.
@@ -66,6 +67,32 @@ public class UiEffectTests : PlayerTest, System.IDisposable
         // 4 units between letters; the line break's quad stays where it was.
         Assert.Equal(new[] { 6f, 10, 14, 10, 8, 12 }, Enumerable.Range(0, 6).Select(i => verts[i * 4].position.x));
         Assert.Equal(6f, verts[3].position.x);
+    }
+
+    [Fact]
+    public void ImageEffectsDrawTheCameraImageThroughTheirMaterialsWithTheirOwnSettings()
+    {
+        GameObject eye = (GameObject)Object.Instantiate(Resources.Load("Camera/Effects"));
+        ImageEffectBase[] effects = eye.GetComponentsInChildren<ImageEffectBase>();
+        PropertyInfo material = typeof(ImageEffectBase).GetProperty("material", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        // As the engine does after the camera renders: each effect in turn, from the camera's image to the screen (null).
+        // The material each asks of its base is named after it, so the recorded calls show whose it is.
+        RenderTexture source = new RenderTexture { name = "Image" };
+        for (int i = 0; i < effects.Length; i++)
+        {
+            ((Material)material.GetValue(effects[i])).name = effects[i].GetType().Name;
+            RenderTexture destination = i + 1 < effects.Length ? new RenderTexture { name = "Pass" + i } : null;
+            effects[i].GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(effects[i], new object[] { source, destination });
+            source = destination;
+        }
+
+        Assert.Equal(new[]
+        {
+            "ImageEffects.RenderDistortion(TwirlEffect, Image, Pass0, 90, (0.25, 0.75), (0.3, 0.3))",
+            "ImageEffects.RenderDistortion(VortexEffect, Pass0, Pass1, -30, (0.5, 0.5), (0.1, 0.2))",
+            "Graphics.Blit(Pass1, null, SepiaToneEffect)"
+        }, Recorder.Calls);
     }
 
     [Fact]
