@@ -1,14 +1,26 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The UI and debug helpers: vertex effects of UI labels, appearance states, the FPS display and gizmo arrows.
-public class UiEffectTests : PlayerTest
+// The UI and debug helpers: vertex effects of UI labels, a camera's image effects, appearance states, the FPS display
+// and its memory log, the debug log and gizmo arrows.
+public class UiEffectTests : PlayerTest, System.IDisposable
 {
+    // The debug log's settings are statics of the game: back to their defaults.
+    void System.IDisposable.Dispose()
+    {
+        DebugUtils.Level = DebugUtils.ReportLevel.Error;
+        DebugUtils.DebugLogOverride = true;
+        DebugUtils.IsConsoleLogEnabled = false;
+        DebugUtils.IsBufferLogEnabled = false;
+        Dispose();
+    }
+
     private static float[] Numbers(string call)
     {
         return Regex.Matches(call, @"-?\d+(\.\d+)?(E-?\d+)?").Select(m => float.Parse(m.Value, CultureInfo.InvariantCulture)).ToArray();
@@ -58,6 +70,32 @@ public class UiEffectTests : PlayerTest
     }
 
     [Fact]
+    public void ImageEffectsDrawTheCameraImageThroughTheirMaterialsWithTheirOwnSettings()
+    {
+        GameObject eye = (GameObject)Object.Instantiate(Resources.Load("Camera/Effects"));
+        ImageEffectBase[] effects = eye.GetComponentsInChildren<ImageEffectBase>();
+        PropertyInfo material = typeof(ImageEffectBase).GetProperty("material", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        // As the engine does after the camera renders: each effect in turn, from the camera's image to the screen (null).
+        // The material each asks of its base is named after it, so the recorded calls show whose it is.
+        RenderTexture source = new RenderTexture { name = "Image" };
+        for (int i = 0; i < effects.Length; i++)
+        {
+            ((Material)material.GetValue(effects[i])).name = effects[i].GetType().Name;
+            RenderTexture destination = i + 1 < effects.Length ? new RenderTexture { name = "Pass" + i } : null;
+            effects[i].GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(effects[i], new object[] { source, destination });
+            source = destination;
+        }
+
+        Assert.Equal(new[]
+        {
+            "ImageEffects.RenderDistortion(TwirlEffect, Image, Pass0, 90, (0.25, 0.75), (0.3, 0.3))",
+            "ImageEffects.RenderDistortion(VortexEffect, Pass0, Pass1, -30, (0.5, 0.5), (0.1, 0.2))",
+            "Graphics.Blit(Pass1, null, SepiaToneEffect)"
+        }, Recorder.Calls);
+    }
+
+    [Fact]
     public void AppearanceStatesClearTheirRivalsApplyTheirParentFirstAndSwapTheirNodes()
     {
         Transform button = ((GameObject)Object.Instantiate(Resources.Load("Camera/Appearance"))).transform;
@@ -93,6 +131,41 @@ public class UiEffectTests : PlayerTest
         float[] shown = Numbers(Recorder.Calls.Last());
         Assert.InRange(shown[5] * 30 / 1000, 0.0001f, Time.realtimeSinceStartup + 0.001f);
         Assert.Equal(1000, shown[4] * shown[5], 0.006 * (shown[4] + shown[5]));
+    }
+
+    [Fact]
+    public void FpsLogsTheMemoryOfEachKindItsFlagsName()
+    {
+        Object.Instantiate(Resources.Load("Camera/Stats"));
+        new Mesh { vertices = new Vector3[4], triangles = new int[6] };
+        Frames(1);
+
+        // 4 vertices of 12 bytes and 6 indices of 4.
+        Assert.Equal(2, Log.Count);
+        Assert.Equal("Mesh: 72 bytes", Log[0]);
+        Assert.Matches(@"^MonoUsed: [1-9]\d* bytes$", Log[1]);
+    }
+
+    [Fact]
+    public void DebugLogReachesTheConsoleAndTheBufferAtTheLevelsTheReportLevelAdmits()
+    {
+        new GameObject("Console").AddComponent<ConsoleScript>();
+        DebugUtils.DebugLogOverride = false;
+        DebugUtils.Level = DebugUtils.ReportLevel.ErrorWarning;
+        DebugUtils.IsConsoleLogEnabled = true;
+        DebugUtils.IsBufferLogEnabled = true;
+        int buffered = new DebugUtils().BufferLog.Length;
+
+        DebugUtils.LogDebug("hidden {0}", 1);
+        DebugUtils.LogWarn("careful {0}", 2);
+        DebugUtils.LogFatal("broken");
+        DebugUtils.Level = DebugUtils.ReportLevel.None;
+        DebugUtils.LogError("silenced");
+
+        // Each line is "<UTC time> - <message>".
+        string[] lines = new DebugUtils().BufferLog.Substring(buffered).Split(System.Environment.NewLine, System.StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(new[] { "careful 2", "broken" }, lines.Select(line => line.Substring(line.IndexOf(" - ") + 3)));
+        Assert.Equal(lines, Log);
     }
 
     [Fact]
