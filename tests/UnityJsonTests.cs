@@ -73,10 +73,10 @@ public class UnityJsonTests : PlayerTest
     }
 
     [Fact]
-    public void CutShortDocumentGivesWhatItHolds()
+    public async Task CutShortDocumentGivesWhatItHolds()
     {
         Task<UJEntity> read = Task.Run(() => UJDocument.Create("[{\"a\": 1"));
-        Assert.True(read.Wait(5000));
-        Assert.Equal("[{\"a\":1}]", read.Result.ToJsonString());
+        Assert.Same(read, await Task.WhenAny(read, Task.Delay(5000)));
+        Assert.Equal("[{\"a\":1}]", (await read).ToJsonString());
     }
 }
