@@ -1,11 +1,12 @@
-// Stand-in for Unity's legacy networking: NetworkView, NetworkPlayer, NetworkMessageInfo, RPCMode and [RPC].
+// Stand-in for Unity's legacy networking: Network, NetworkView, NetworkPlayer, NetworkMessageInfo, RPCMode and [RPC].
 using System;
 
 namespace UnityEngine
 {
     public enum RPCMode
     {
-        OthersBuffered
+        OthersBuffered,
+        Server
     }
 
     [AttributeUsage(AttributeTargets.Method)]
@@ -23,6 +24,22 @@ namespace UnityEngine
         {
             m_id = id;
         }
+
+        public override string ToString()
+        {
+            return m_id.ToString();
+        }
+    }
+
+    public static class Network
+    {
+        static Network()
+        {
+            Player.Resetting += () => player = new NetworkPlayer();
+        }
+
+        // Host API: settable, as there is no network here to say which player this machine is.
+        public static NetworkPlayer player { get; set; }
     }
 
     public struct NetworkMessageInfo

@@ -44,7 +44,8 @@ namespace UnityEngine
                 return obj.name;
             }
             Type type = value.GetType();
-            if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.Assembly == typeof(Object).Assembly)
+            // An engine struct shows its public fields; one without any (a NetworkPlayer) shows its ToString.
+            if (type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.Assembly == typeof(Object).Assembly && type.GetFields(BindingFlags.Instance | BindingFlags.Public).Length > 0)
             {
                 FieldInfo[] fields = type.GetFields(BindingFlags.Instance | BindingFlags.Public);
                 string[] parts = new string[fields.Length];
