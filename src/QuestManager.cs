@@ -821,7 +821,7 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 			AddQuestsFromList(m_loadQuestLists[i]);
 		}
 
-		for (int i = 0; i < m_loadQuests.Length; ++i)
+		if (m_loadQuests.Length > 0)
 		{
 			AddQuestsFromList(m_loadQuests, "QuestManager");
 		}
@@ -1252,10 +1252,10 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 						}
 
 						UserQuest userInfo = GetUserDataForQuest(trigger.OwningQuest.UniqueID);
-						// Only quests below Active evaluate triggers, which relies on QuestState
-						// ordering. Remote quests on a client are skipped because the host decides
-						// their state.
-						if (userInfo.State < QuestState.Active && userInfo.ShouldEvaluateElement(trigger.ElementID))
+						// Quests below Active evaluate triggers and disablers, Active quests only their
+						// disablers, which relies on QuestState ordering. Remote quests on a client
+						// are skipped because the host decides their state.
+						if ((userInfo.State < QuestState.Active || (userInfo.State == QuestState.Active && Array.IndexOf(trigger.OwningQuest.Disabler, trigger) >= 0)) && userInfo.ShouldEvaluateElement(trigger.ElementID))
 						{
 							if (trigger.GetCompleted(source, userInfo))
 							{
@@ -1574,9 +1574,9 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 
 	private void RemoveQuestFromTriggersRequirementsCache(Quest q)
 	{
-		for (int i = 0; i < q.Triggers.Length; ++i)
+		for (int i = 0; i < q.Triggers.Length + q.Disabler.Length; ++i)
 		{
-			QuestTrigger trigger = q.Triggers[i];
+			QuestTrigger trigger = i < q.Triggers.Length ? q.Triggers[i] : q.Disabler[i - q.Triggers.Length];
 			List<QuestTrigger> triggers;
 			if (m_triggerTypeIndex.TryGetValue(trigger.GetType(), out triggers))
 			{
@@ -1588,9 +1588,9 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 			}
 		}
 
-		for (int i = 0; i < q.CompletionRequirements.Length; ++i)
+		for (int i = 0; i < q.CompletionRequirements.Length + q.FailRequirements.Length; ++i)
 		{
-			QuestCompletionRequirement req = q.CompletionRequirements[i];
+			QuestCompletionRequirement req = i < q.CompletionRequirements.Length ? q.CompletionRequirements[i] : q.FailRequirements[i - q.CompletionRequirements.Length];
 			List<QuestCompletionRequirement> reqs;
 			if (m_completionTypeIndex.TryGetValue(req.GetType(), out reqs))
 			{

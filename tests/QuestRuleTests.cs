@@ -1,9 +1,35 @@
 using UnityEngine;
 using Xunit;
 
-// The element rules quests rest on, run by the QuestManager over the quests of Resources/Quests/Rules.
+// The element rules quests rest on, run by the QuestManager over the quests of Resources/Quests/Rules and its loose quests.
 public class QuestRuleTests : PlayerTest
 {
+    // A game's kill counter, updated every frame, and a per-frame counter of its kills.
+    private class KillsSource : IQuestDataSource
+    {
+        public int Kills;
+
+        public bool HasUpdated { get { return true; } }
+
+        public void ClearPerFrameData()
+        {
+            Kills = 0;
+        }
+    }
+
+    private class KillsRequirement : BaseCounterRequirement
+    {
+        public override bool UpdateQuestProgress(IQuestDataSource dataSource, UserQuest questData)
+        {
+            m_updateCache = ((KillsSource)dataSource).Kills;
+            return base.UpdateQuestProgress(dataSource, questData);
+        }
+
+        public override void DebugChangeCounter(UserQuest questData, int quantity)
+        {
+        }
+    }
+
     private readonly QuestManager m_manager;
 
     public QuestRuleTests()
@@ -85,5 +111,48 @@ public class QuestRuleTests : PlayerTest
 
         Assert.Equal(QuestState.Failed, State("Lead"));
         Assert.Equal(QuestState.Complete, m_manager.GetQuestState(copy));
+    }
+
+    [Fact]
+    public void AnActiveQuestWhoseDisablersAreMetGoesBackToInactive()
+    {
+        Assert.Equal(QuestState.Active, State("WhileLead"));
+
+        m_manager.DebugCompleQuest(Quest("Lead"), true);
+        Frames(10);
+
+        Assert.Equal(QuestState.Inactive, State("WhileLead"));
+    }
+
+    [Fact]
+    public void LooseQuestsAreLoadedOnce()
+    {
+        Assert.NotNull(Quest("Kills"));
+        Assert.DoesNotContain(Log, line => line.StartsWith("Quest ID"));
+    }
+
+    [Fact]
+    public void ARemovedQuestIsNoLongerEvaluated()
+    {
+        Quest lead = Quest("Lead");
+        m_manager.RemoveQuest(lead);
+        Frames(10);
+
+        Assert.False(m_manager.UserQuests.ContainsKey(lead.UniqueID));
+    }
+
+    [Fact]
+    public void AFrameCounterKeepsItsProgressOverQuietFrames()
+    {
+        KillsSource kills = new KillsSource();
+        m_manager.RegisterDataSource(kills, typeof(KillsRequirement));
+        for (int i = 0; i < 3; i++)
+        {
+            kills.Kills = 2;
+            Frames(3);
+        }
+
+        Assert.Equal(5, m_manager.GetUserQuest(Quest("Kills")).GetElementProgress(2));
+        Assert.Equal(QuestState.Complete, State("Kills"));
     }
 }
