@@ -264,14 +264,20 @@ public class Quest : ScriptableObject, ISerializationCallbackReceiver
     {
         Quest newQuest = ScriptableObject.CreateInstance<Quest>();
 
-        // Duplicate copies triggers, completion and fail requirements and rewards, but not
-        // disablers, trigger rewards, identifiers, evaluate modes, ResetOnActivation or the
-        // progress count.
+        // Duplicate copies every element and reward array but the identifiers, and the evaluate
+        // modes, ResetOnActivation and the progress count.
         newQuest.m_triggers = InstantiateElements(m_triggers, newQuest) as QuestTrigger[];
+        newQuest.m_disablers = InstantiateElements(m_disablers, newQuest) as QuestTrigger[];
+        newQuest.m_triggerRewards = InstantiateElements(m_triggerRewards, newQuest) as QuestReward[];
         newQuest.m_completeRequirements = InstantiateElements(m_completeRequirements, newQuest) as QuestCompletionRequirement[];
         newQuest.m_failRequirements = InstantiateElements(m_failRequirements, newQuest) as QuestCompletionRequirement[];
         newQuest.m_rewards = InstantiateElements(m_rewards, newQuest) as QuestReward[];
 
+        newQuest.m_triggerEvaluateMode = m_triggerEvaluateMode;
+        newQuest.m_completeEvaluateMode = m_completeEvaluateMode;
+        newQuest.m_failEvaluateMode = m_failEvaluateMode;
+        newQuest.m_resetOnActivation = m_resetOnActivation;
+        newQuest.m_progressElementCount = m_progressElementCount;
         newQuest.m_metaId = m_metaId;
         // The next element id is copied so later elements added to the copy do not clash with ids
         // of copied elements.

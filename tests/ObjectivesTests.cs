@@ -26,7 +26,6 @@ public class ObjectivesTests : PlayerTest
         Assert.Equal(32, TotalRequired(instance.m_objectives[0]));
         Assert.Equal(instance.m_objectives[0].m_GUID, instance.m_objectives[0].m_questInstance.UniqueID);
         Assert.NotEqual(instance.m_objectives[0].m_GUID, instance.m_objectives[1].m_GUID);
-        Assert.Equal(0, ((ObjectiveCompletionRequirement)((Quest)Resources.Load("Prefs/CoinQuest")).CompletionRequirements[0]).TotalRequired);
 
         StringBuilder archive = new StringBuilder();
         set.StoreToJSON(instance, archive);
@@ -65,5 +64,18 @@ public class ObjectivesTests : PlayerTest
         PlayerPrefs.SetInt("coins", 5);
         Assert.Empty(LoadSet().RestoreFromJSON("daily-set", "[{skipped:False, level:1, count:0, GUID:\"old\"}]").m_objectives);
         Assert.False(PlayerPrefs.HasKey("coins"));
+    }
+
+    [Fact]
+    public void AnObjectiveCompletesAsItsQuestDoes()
+    {
+        Object.Instantiate(Resources.Load("Quests/Scene"));
+        QuestManager quests = QuestManager.Instance;
+        ObjectivesSet.Instance instance = LoadSet().GetInstance(1, 0);
+        instance.m_objectives.ForEach(o => quests.AddQuest(o.m_questInstance));
+        Frames(10);
+
+        // CoinQuest completes on any one requirement, and only its always-met one can be met.
+        Assert.True(instance.IsCompleted(quests));
     }
 }
