@@ -131,6 +131,7 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 		else if (stream.isReading && m_networkMode == QuestManagerMode.GameClient)
 		{
 			ReadNetworkData(ref stream, ref info);
+			m_networkView.RPC("UpdateNetworkSyncID", RPCMode.Server, Network.player, m_syncID);
 		}
 		else
 		{
@@ -506,8 +507,8 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 	}
 
 	/// <summary>
-	/// The owner of the view (the host) counts as synced right away. Clients wait for their first
-	/// successful read.
+	/// The owner of the view (the host) counts as synced right away. Clients ask the host to start
+	/// syncing them and wait for their first successful read.
 	/// </summary>
 	public void OnConnectedAction()
 	{
@@ -520,6 +521,10 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 		
 		// client of course
 		m_networkSynced = m_networkView.isMine;
+		if (!m_networkSynced)
+		{
+			m_networkView.RPC("RequestHostStartSync", RPCMode.Server, Network.player);
+		}
 	}
 
 	/// <summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +24,9 @@ public class QuestNetworkTests : PlayerTest
         Object.Instantiate(Resources.Load("Quests/Scene"));
         QuestManager manager = QuestManager.Instance;
         manager.SetNetworkMode(mode, QuestList.CreateFromResources(networkQuests));
+        // Connected through the scene's network view: the host owns it.
+        manager.gameObject.AddComponent<NetworkView>().isMine = mode == QuestManagerMode.GameHost;
+        manager.OnConnectedAction();
         return manager;
     }
 
@@ -48,6 +52,12 @@ public class QuestNetworkTests : PlayerTest
     private static void Read(QuestManager client, BitStream written)
     {
         client.OnSerializeNetworkView(new BitStream(written), new NetworkMessageInfo());
+    }
+
+    // The network hands an RPC sent to the server to the host's quest manager.
+    private static void Deliver(QuestManager host, string rpc, params object[] args)
+    {
+        typeof(QuestManager).GetMethod(rpc, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(host, args);
     }
 
     private void OnChange(Quest quest, QuestState state)
@@ -117,5 +127,31 @@ public class QuestNetworkTests : PlayerTest
         Frames(10);
         Assert.Equal(QuestState.Active, client.GetQuestState(gather));
         Assert.Equal(40, client.GetUserQuest(gather).GetElementProgress(2));
+    }
+
+    [Fact]
+    public void ClientAsksToBeSyncedAndEchoesEachSyncId()
+    {
+        NetworkPlayer player = new NetworkPlayer(7);
+        QuestManager host = LoadScene(QuestManagerMode.GameHost);
+        Frames(10);
+        Deliver(host, "RequestHostStartSync", player);
+        Assert.Contains("NetworkView.SetScope(7, True)", Recorder.Calls);
+        BitStream packet = Write(host);
+        host.NewPlayerJoined();
+        Write(host);
+        Write(host);
+        // The round stays open until the player echoes its sync id; then the next one starts.
+        Assert.Equal(1, host.SyncID);
+        Deliver(host, "UpdateNetworkSyncID", player, 1);
+        Write(host);
+        Write(host);
+        Assert.Equal(2, host.SyncID);
+
+        Player.Reset();
+        Network.player = player;
+        QuestManager client = LoadScene(QuestManagerMode.GameClient);
+        Read(client, packet);
+        Assert.Equal(new[] { "NetworkView.RPC(RequestHostStartSync, Server, 7)", "NetworkView.RPC(UpdateNetworkSyncID, Server, 7, 1)" }, Recorder.Calls);
     }
 }
