@@ -131,6 +131,7 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 		else if (stream.isReading && m_networkMode == QuestManagerMode.GameClient)
 		{
 			ReadNetworkData(ref stream, ref info);
+			m_networkView.RPC("UpdateNetworkSyncID", RPCMode.Server, Network.player, m_syncID);
 		}
 		else
 		{
@@ -506,8 +507,8 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 	}
 
 	/// <summary>
-	/// The owner of the view (the host) counts as synced right away. Clients wait for their first
-	/// successful read.
+	/// The owner of the view (the host) counts as synced right away. Clients ask the host to start
+	/// syncing them and wait for their first successful read.
 	/// </summary>
 	public void OnConnectedAction()
 	{
@@ -520,6 +521,10 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 		
 		// client of course
 		m_networkSynced = m_networkView.isMine;
+		if (!m_networkSynced)
+		{
+			m_networkView.RPC("RequestHostStartSync", RPCMode.Server, Network.player);
+		}
 	}
 
 	/// <summary>
@@ -821,7 +826,7 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 			AddQuestsFromList(m_loadQuestLists[i]);
 		}
 
-		for (int i = 0; i < m_loadQuests.Length; ++i)
+		if (m_loadQuests.Length > 0)
 		{
 			AddQuestsFromList(m_loadQuests, "QuestManager");
 		}
@@ -1252,10 +1257,10 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 						}
 
 						UserQuest userInfo = GetUserDataForQuest(trigger.OwningQuest.UniqueID);
-						// Only quests below Active evaluate triggers, which relies on QuestState
-						// ordering. Remote quests on a client are skipped because the host decides
-						// their state.
-						if (userInfo.State < QuestState.Active && userInfo.ShouldEvaluateElement(trigger.ElementID))
+						// Quests below Active evaluate triggers and disablers, Active quests only their
+						// disablers, which relies on QuestState ordering. Remote quests on a client
+						// are skipped because the host decides their state.
+						if ((userInfo.State < QuestState.Active || (userInfo.State == QuestState.Active && Array.IndexOf(trigger.OwningQuest.Disabler, trigger) >= 0)) && userInfo.ShouldEvaluateElement(trigger.ElementID))
 						{
 							if (trigger.GetCompleted(source, userInfo))
 							{
@@ -1574,9 +1579,9 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 
 	private void RemoveQuestFromTriggersRequirementsCache(Quest q)
 	{
-		for (int i = 0; i < q.Triggers.Length; ++i)
+		for (int i = 0; i < q.Triggers.Length + q.Disabler.Length; ++i)
 		{
-			QuestTrigger trigger = q.Triggers[i];
+			QuestTrigger trigger = i < q.Triggers.Length ? q.Triggers[i] : q.Disabler[i - q.Triggers.Length];
 			List<QuestTrigger> triggers;
 			if (m_triggerTypeIndex.TryGetValue(trigger.GetType(), out triggers))
 			{
@@ -1588,9 +1593,9 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 			}
 		}
 
-		for (int i = 0; i < q.CompletionRequirements.Length; ++i)
+		for (int i = 0; i < q.CompletionRequirements.Length + q.FailRequirements.Length; ++i)
 		{
-			QuestCompletionRequirement req = q.CompletionRequirements[i];
+			QuestCompletionRequirement req = i < q.CompletionRequirements.Length ? q.CompletionRequirements[i] : q.FailRequirements[i - q.CompletionRequirements.Length];
 			List<QuestCompletionRequirement> reqs;
 			if (m_completionTypeIndex.TryGetValue(req.GetType(), out reqs))
 			{
