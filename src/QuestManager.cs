@@ -1270,7 +1270,12 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 							{
 								userInfo.SetElementState(trigger.ElementID, UserQuest.ElementState.Unknown);
 							}
-							m_possiblyTriggeredQuestSet.Add(userInfo);
+							// An Active quest is checked only once a disabler is met, so its requirements
+							// are not held back as on an activation frame.
+							if (userInfo.State < QuestState.Active || userInfo.GetElementState(trigger.ElementID) == UserQuest.ElementState.Complete)
+							{
+								m_possiblyTriggeredQuestSet.Add(userInfo);
+							}
 						}
 					}
 				}
