@@ -30,8 +30,8 @@ public static ConflictResult getConflictResult(){return m_conflictResult;}
 public static Hashtable loadCloudData(){return loadCloudData(true);}
 public static Hashtable loadCloudData(bool update){return loadLocalData();}
 public static Hashtable loadLocalData(){return null;}
-public static void useCloudData(){Log.Add("useCloudData");if(m_loadedCloud==null||!m_loadedCloud.ContainsKey(BoomTanksKey)){loadCloudData();}useData(m_loadedCloud);}
-public static void useLocalData(){Log.Add("useLocalData");if(m_hashtable==null||!m_hashtable.ContainsKey(BoomTanksKey)){loadLocalData();}useData(m_hashtable);}
+public static void useCloudData(){Log.Add("useCloudData");if(m_loadedCloud==null||!m_loadedCloud.ContainsKey(BoomTanksKey)){m_loadedCloud=loadCloudData()??m_loadedCloud;}if(m_loadedCloud!=null){useData(m_loadedCloud);}}
+public static void useLocalData(){Log.Add("useLocalData");if(m_hashtable==null||!m_hashtable.ContainsKey(BoomTanksKey)){m_hashtable=loadLocalData()??m_hashtable;}useData(m_hashtable);}
 private static bool m_useCloudStateRead=false;static string m_userId=string.Empty;
 /// <summary>
 /// Shallow copy: keys and values are shared with the source, not cloned.

@@ -23,6 +23,11 @@ public class PrefsTests : PlayerTest
         string localId = BRIREVANPrefs.LocalSaveId;
         DateTime local = BRIREVANPrefs.LocalTimestamp;
 
+        // Choosing the cloud save before any has been loaded keeps the local one.
+        BRIREVANPrefs.CloudData = null;
+        BRIREVANPrefs.useCloudData();
+        Assert.Equal(localId, BRIREVANPrefs.LocalSaveId);
+
         Assert.False(BRIREVANPrefs.checkForConflict(CloudSave(localId, local.AddHours(1))));
         Assert.Equal(BRIREVANPrefs.ConflictResult.None, BRIREVANPrefs.getConflictResult());
         Assert.True(BRIREVANPrefs.checkForConflict(CloudSave("other", local.AddMinutes(5))));
