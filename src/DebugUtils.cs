@@ -243,7 +243,7 @@ public class DebugUtils
 				}
 				case LogLevel.Warning:
 				{
-					logColor = c_errorColor;
+					logColor = c_warningColor;
 					break;
 				}
 				default:

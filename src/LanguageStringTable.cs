@@ -40,7 +40,7 @@ public class LanguageStringTable
         m_textStrings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         foreach(LanguageStringEntry entry in Entries)
         {
-			string keyID = entry.ID.ToLower();
+			string keyID = entry.ID.ToLowerInvariant();
 			if (m_textStrings.ContainsKey(keyID))
 			{
                 continue;

@@ -286,9 +286,8 @@ public sealed class Localiser
 		{
 			string retVal = GetString(stringID);
 
-			// Since the result cannot equal both values at once, this test always passes and
-			// formatting always runs.
-			if(retVal != m_invalidString || retVal != stringID)
+			// An unfound ID or the marker is returned as it is, without formatting.
+			if(retVal != m_invalidString && retVal != stringID)
 			{
 			    // String arguments are replaced by their localised text in a copy of the array, so
 			    // the caller keeps its IDs for the next lookup.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -82,7 +83,17 @@ public class LocalisationTests : PlayerTest, IDisposable
         Localiser localiser = Localiser.Instance;
         localiser.LoadLanguageStringTable("Menu");
         Assert.Equal("Quit", localiser.GetString("QUIT"));
-        localiser.LoadLanguageStringTable("Extra");
+        // Extra's ID "QUIT" keeps its I under a Turkish system culture.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
+        try
+        {
+            localiser.LoadLanguageStringTable("Extra");
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         localiser.LoadLanguageStringTable("Menu");
         Assert.Equal("Leave", localiser.GetString("quit"));
         Assert.Equal("Main Menu", localiser.GetString("title"));
