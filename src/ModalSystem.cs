@@ -330,8 +330,8 @@ public class ModalSystem : MonoSingleton<ModalSystem>
 			m_states.Add(new FinishedState(this));
 
 			// Creation ticks break priority ties, so dialogs of equal priority keep the order they
-			// were created in.
-			TimeCreated = DateTime.UtcNow.Ticks;
+			// were created in; two made within one tick get the next tick.
+			TimeCreated = s_lastTimeCreated = Math.Max(DateTime.UtcNow.Ticks, s_lastTimeCreated + 1);
 		}
 
 		public void Update(Context context)
@@ -387,6 +387,8 @@ public class ModalSystem : MonoSingleton<ModalSystem>
 		private IEnumerator<ModalInstanceState> m_currentState = null;
 
 		private const string c_bindModalDataMethodName = "BindModalInstance";
+
+		private static long s_lastTimeCreated = 0;
 	}
 
 	public static IClientModalInstance ShowModalDialog(GameObject instantiateBase, ModalPriority priority, object showData, Action<IClientModalInstance> dismissDelegate)
@@ -421,15 +423,15 @@ public class ModalSystem : MonoSingleton<ModalSystem>
 	private void Awake()
 	{
 		int bitCount = 0;
-		int bitMask = 0;
+		uint bitMask = 1u << gameObject.layer;
 		while (bitMask != 0)
 		{
 			bitMask >>= 1;
 			++bitCount;
 		}
 
-		// The layer number is the highest set bit of the mask; the loop counts bits by shifting
-		// right until the mask is empty.
+		// The mask is the system object's own layer. The layer number is the highest set bit of the
+		// mask; the loop counts bits by shifting right until the mask is empty.
 		m_context = new Context(gameObject, bitCount - 1);
 
 		m_inputBlocker = new GameObject("InputBlocker");

@@ -36,7 +36,9 @@ public class ModalSystemTests : PlayerTest
 
     public ModalSystemTests()
     {
-        m_system = new GameObject("Modals").AddComponent<ModalSystem>();
+        GameObject modals = new GameObject("Modals");
+        modals.layer = 5;
+        m_system = modals.AddComponent<ModalSystem>();
     }
 
     private int ModalLayer
@@ -60,6 +62,7 @@ public class ModalSystemTests : PlayerTest
         Assert.Equal("hello", probe.Modal.ProvidedShowData);
         Assert.Equal(ModalLayer, probe.transform.FindChild("Button").gameObject.layer);
         Assert.Equal(ModalLayer, root.gameObject.layer);
+        Assert.Equal(5, ModalLayer);
         Assert.Equal(ModalSystem.ModalState.TransitionOn, modal.State);
 
         probe.Done = true;
