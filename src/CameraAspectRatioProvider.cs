@@ -63,8 +63,9 @@ public class CameraAspectRatioProvider : CameraFrameProvider
         float wideRatio = m_wideScreenDimensions.x / m_wideScreenDimensions.y;
         float narrowRatio = m_narrowScreenDimensions.x / m_narrowScreenDimensions.y;
 
-        // if beyond the gap between the ratios, just do one
-        float lerp = Mathf.Clamp01(((float)currRatio - (float)narrowRatio) / ((float)wideRatio - (float)narrowRatio));
+        // if beyond the gap between the ratios, just do one; equal ratios leave no gap, so the side
+        // of the screen's ratio picks one
+        float lerp = (wideRatio != narrowRatio) ? Mathf.Clamp01(((float)currRatio - (float)narrowRatio) / ((float)wideRatio - (float)narrowRatio)) : (currRatio < narrowRatio ? 0.0f : 1.0f);
 
         // Both providers must be assigned; a null reference here throws. Position is not blended,
         // only Fov, Radius, Rotation and Target.

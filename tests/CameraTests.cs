@@ -134,6 +134,8 @@ public class CameraTests : PlayerTest, IDisposable
         Screen.width = 1024;
         Screen.height = 768;
         Assert.Equal(40, Shot(scene, "Aspect").Fov, 3);
+        // Equal wide and narrow ratios: a screen of that very ratio takes the wide provider's frame.
+        Assert.Equal(80, Shot(scene, "Even").Fov, 3);
         Screen.width = 1152;
         Assert.Equal(55, Shot(scene, "Aspect").Fov, 3);
 
