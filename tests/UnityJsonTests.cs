@@ -46,14 +46,15 @@ public class UnityJsonTests : PlayerTest
         writer.WriteStartArray();
         writer.WriteValue("line\né");
         writer.WriteValue(-4);
+        writer.WriteValue((string)null);
         Assert.Throws<FormatException>(() => writer.WriteEndObject());
         writer.Close();
-        Assert.Equal("{\"tab\\tquote\\\"\":[\"line\\n\\u00E9\", -4]}", text.ToString());
+        Assert.Equal("{\"tab\\tquote\\\"\":[\"line\\n\\u00E9\", -4, null]}", text.ToString());
         Assert.Throws<FormatException>(() => writer.WriteValue(true));
 
         UJObject back = (UJObject)UJDocument.Create(text.ToString());
         Assert.Equal(UJContentType.UJArray, back.Properties["tab\tquote\""].ContentType);
-        Assert.Equal("[\"line\\n\\u00E9\", -4]", back.Properties["tab\tquote\""].ToJsonString());
+        Assert.Equal("[\"line\\n\\u00E9\", -4, null]", back.Properties["tab\tquote\""].ToJsonString());
     }
 
     [Fact]
@@ -75,8 +76,13 @@ public class UnityJsonTests : PlayerTest
     [Fact]
     public async Task CutShortDocumentGivesWhatItHolds()
     {
-        Task<UJEntity> read = Task.Run(() => UJDocument.Create("[{\"a\": 1"));
-        Assert.Same(read, await Task.WhenAny(read, Task.Delay(5000)));
-        Assert.Equal("[{\"a\":1}]", (await read).ToJsonString());
+        // Cut after a comma the reader stays on the last value; cut after a name there is no value.
+        foreach (string[] cut in new[] { new[] { "[{\"a\": 1", "[{\"a\":1}]" }, new[] { "{\"a\": 1,", "{\"a\":1}" },
+            new[] { "{\"a\": [1, 2,", "{\"a\":[1, 2]}" }, new[] { "{\"a\": 1, \"b\":", "{\"a\":1}" } })
+        {
+            Task<UJEntity> read = Task.Run(() => UJDocument.Create(cut[0]));
+            Assert.Same(read, await Task.WhenAny(read, Task.Delay(5000)));
+            Assert.Equal(cut[1], (await read).ToJsonString());
+        }
     }
 }

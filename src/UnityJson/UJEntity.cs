@@ -136,8 +136,11 @@ namespace UnityJson
 
                         UJEntity propertyValue = UJDocument.Create(reader);
                         // Dictionary.Add throws on a repeated property name, so a document with
-                        // duplicate keys fails to load.
-                        m_properties.Add(propertyName, propertyValue);
+                        // duplicate keys fails to load. A name cut short before its value is dropped.
+                        if (propertyValue != null)
+                        {
+                            m_properties.Add(propertyName, propertyValue);
+                        }
                     }
                     else 
                     { 

@@ -13,12 +13,21 @@ namespace UnityJson
     {
         public UJReader(TextReader reader) : base(reader) { DateParseHandling = DateParseHandling.None; }
 
+        private bool m_ended = false;
+
+        /// <summary>
+        /// A cut-short document can leave the base reader on its last token after the end of input.
+        /// </summary>
+        public override bool Read() { m_ended = !base.Read(); return !m_ended; }
+
         public UJToken TokenType
         {
             get
             {
                 // Tokens without a mapping here (comments, raw, bytes, undefined and so on)
-                // read as None and so are skipped as non-values.
+                // read as None and so are skipped as non-values; so does every token once the
+                // input has ended.
+                if (m_ended) { return UJToken.None; }
                 switch(base.TokenType)
                 {
                     case JsonToken.Boolean: { return UJToken.Boolean; }

@@ -139,6 +139,12 @@ namespace UnityJson
 
         public void WriteValue(string data)
         {
+            if (data == null)
+            {
+                WriteNull();
+                return;
+            }
+
             WriteDelimiter();
             WriteStringInternal(EscapeString(data));
             m_lastToken = UJToken.String;
