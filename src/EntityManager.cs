@@ -567,9 +567,18 @@ public class EntityManager : MonoSingleton<EntityManager>
                         }
 
                         // The pool is registered only after every slot is filled, so spawns of
-                        // this prefab can't reach the half-filled null slots.
-                        m_pools.Add(prefab, pool);
-                        controller = pool;
+                        // this prefab can't reach the half-filled null slots. If a spawn made a
+                        // pool for it meanwhile, that pool is grown instead, as above.
+                        if (m_pools.TryGetValue(prefab, out controller))
+                        {
+                            controller.Increment(capacity);
+                            pool.DeallocateAll();
+                        }
+                        else
+                        {
+                            m_pools.Add(prefab, pool);
+                            controller = pool;
+                        }
                     }
 
                     // Keep reference of pool with resource id
@@ -629,9 +638,8 @@ public class EntityManager : MonoSingleton<EntityManager>
         {
             if (disableSafety || m_pools[prefab].ActiveEntityCount == 0)
             {
-                // Only direct children of the pool root are searched, so groups nested under a
-                // model's "Pool" node are not destroyed here even though the pool is forgotten.
-                Transform group = m_objectsPool.FindChild(string.Format("{0} Group", prefab.name));
+                // The pool's own group, also where it is nested under a model's "Pool" node.
+                Transform group = m_pools[prefab].GroupTransform;
 
                 EntityPoolController poolController = m_pools[prefab];
                 if (poolController != null && poolController.PrefabResource != null && m_resourcePools.ContainsKey(poolController.PrefabResource.Id))

@@ -131,6 +131,17 @@ public class EntityPoolTests : PlayerTest
         Assert.True(EntityManager.ManagesEntity(Bullet));
         Assert.Equal(2, EntityManager.PoolTransform.FindChild("Model Pool/Bullet Group").childCount);
         Assert.NotNull(EntityManager.Spawn(model.Prefabs[0].PrefabResource.Id, Vector3.zero, Quaternion.identity));
+
+        // A spawn while the pool fills makes a pool that the model's then grows.
+        EntityManager.DeallocatePoolModel(model);
+        EntityManager.Instance.BlockAsync = true;
+        EntityManager.Instance.StartCoroutine(EntityManager.AllocatePoolModelAsync(model));
+        Frames(1);
+        EntityManager.Spawn(Bullet);
+        EntityManager.Instance.BlockAsync = false;
+        Frames(5);
+        Assert.NotNull(EntityManager.Spawn(model.Prefabs[0].PrefabResource.Id, Vector3.zero, Quaternion.identity));
+        Assert.Equal(2, EntityManager.GetActiveCount(Bullet));
     }
 
     [Fact]
@@ -150,6 +161,7 @@ public class EntityPoolTests : PlayerTest
         Assert.False(EntityManager.ManagesEntity(Bullet));
         Frames(1);
         Assert.Null(EntityManager.PoolTransform.FindChild("Rock Group"));
+        Assert.Null(EntityManager.PoolTransform.FindChild("Model Pool/Bullet Group"));
     }
 
     [Fact]
