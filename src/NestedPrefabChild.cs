@@ -164,13 +164,18 @@ public class NestedPrefabChild : MonoBehaviour
                     else if (fieldType.IsArray)
                     {
                         Type arrayType = fieldType.GetElementType();
-                        // A ".size" path replaces the array with a new empty one of that length,
-                        // discarding existing elements; later data[n] entries then fill it.
+                        // A ".size" path replaces the array with a new one of that length that
+                        // keeps the existing elements it has room for; later data[n] entries fill it.
                         if (item.propertyPath.EndsWith(".size"))
                         {
                             int length = Int32.Parse(item.value);
 
                             Array sourceArray = Array.CreateInstance(arrayType, length);
+                            Array oldArray = (info.fieldInfo.GetValue(info.instance) as Array);
+                            if (oldArray != null)
+                            {
+                                Array.Copy(oldArray, sourceArray, Math.Min(oldArray.Length, length));
+                            }
                             info.fieldInfo.SetValue(info.instance, sourceArray);
                         } 
                         else
@@ -367,7 +372,7 @@ public class NestedPrefabChild : MonoBehaviour
         }
         else if (fieldType == typeof(float))
         {
-            return Convert.ToSingle(item.value);
+            return Convert.ToSingle(item.value, System.Globalization.CultureInfo.InvariantCulture);
         }
         else if (fieldType == typeof(int))
         {

@@ -41,10 +41,8 @@ public class NestedPrefabData
                 {
                     m_prefabComponent = m_resource.LoadedResource.GetComponent<NestedPrefabChild>();
                 }
-
-                // When both sources are set, the direct prefab wins here, while Instantiate
-                // prefers the resource.
-                if (m_prefab != null)
+                // When both sources are set, the resource wins, as in Instantiate.
+                else if (m_prefab != null)
                 {
                     m_prefabComponent = m_prefab.GetComponent<NestedPrefabChild>();
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -76,13 +77,26 @@ public class NestedPrefabTests : PlayerTest
         NestedPrefabChild child = holder.GetComponent<NestedPrefabController>().ChildInstances[1];
         NestedPart part = child.GetComponent<NestedPart>();
 
-        child.RestoreModification(new[] { Mod("m_on", "1"), Mod("m_count", "7"), Mod("m_label", "hi"), Mod("m_kind", "Warning"),
-            Mod("m_items.Array.size", "3"), Mod("m_items.Array.data[1]", "5"), Mod("m_items.Array.data[3]", "9") });
+        // Stored values are invariant text whatever the machine's culture.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            child.RestoreModification(new[] { Mod("m_on", "1"), Mod("m_count", "7"), Mod("m_label", "hi"), Mod("m_kind", "Warning"),
+                Mod("m_items.Array.size", "3"), Mod("m_items.Array.data[1]", "5"), Mod("m_items.Array.data[3]", "9"), Mod("m_speed", "0.75") });
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal(0.75f, part.m_speed);
         Assert.True(part.m_on);
         Assert.Equal(7, part.m_count);
         Assert.Equal("hi", part.m_label);
         Assert.Equal(LogType.Warning, part.m_kind);
         Assert.Equal(new[] { 0, 5, 0 }, part.m_items);
+        child.RestoreModification(new[] { Mod("m_items.Array.size", "4") });
+        Assert.Equal(new[] { 0, 5, 0, 0 }, part.m_items);
 
         child.RestoreModification(new[] { Mod("m_on", "true"), Mod("m_items.Array.size", "1") });
         Assert.False(part.m_on);
