@@ -130,11 +130,11 @@ public class ObjectivesSet : ScriptableObject
                 archivedProperties.Add(previousProperty);
             }
 
-            // If the stored objective count does not match this set, every PlayerPrefs key is
-            // erased and the set restores with no objectives.
+            // If the stored objective count does not match this set, the stale save under the
+            // set's guid is erased and the set restores with no objectives.
             if (archivedProperties.Count != m_objectives.Length)
             {
-                UnityEngine.PlayerPrefs.DeleteAll();
+                UnityEngine.PlayerPrefs.DeleteKey(guid);
 
                 archivedProperties.Clear();
             }

@@ -264,14 +264,15 @@ public class Quest : ScriptableObject, ISerializationCallbackReceiver
     {
         Quest newQuest = ScriptableObject.CreateInstance<Quest>();
 
-        // Duplicate copies every element and reward array but the identifiers, and the evaluate
-        // modes, ResetOnActivation and the progress count.
+        // Duplicate copies every element and reward array, the identifiers, the evaluate modes,
+        // ResetOnActivation and the progress count.
         newQuest.m_triggers = InstantiateElements(m_triggers, newQuest) as QuestTrigger[];
         newQuest.m_disablers = InstantiateElements(m_disablers, newQuest) as QuestTrigger[];
         newQuest.m_triggerRewards = InstantiateElements(m_triggerRewards, newQuest) as QuestReward[];
         newQuest.m_completeRequirements = InstantiateElements(m_completeRequirements, newQuest) as QuestCompletionRequirement[];
         newQuest.m_failRequirements = InstantiateElements(m_failRequirements, newQuest) as QuestCompletionRequirement[];
         newQuest.m_rewards = InstantiateElements(m_rewards, newQuest) as QuestReward[];
+        newQuest.m_identifiers = m_identifiers.Clone() as QuestId[];
 
         newQuest.m_triggerEvaluateMode = m_triggerEvaluateMode;
         newQuest.m_completeEvaluateMode = m_completeEvaluateMode;
@@ -282,6 +283,8 @@ public class Quest : ScriptableObject, ISerializationCallbackReceiver
         // The next element id is copied so later elements added to the copy do not clash with ids
         // of copied elements.
         newQuest.m_nextElementID = m_nextElementID;
+        // CreateInstance ran OnEnable before the copied rewards were set, so they are initialised now.
+        newQuest.OnEnable();
 
         // With a null or empty GUID the copy keeps the fresh GUID made by its field initialiser.
         if(!String.IsNullOrEmpty(guid))
@@ -356,7 +359,7 @@ public class Quest : ScriptableObject, ISerializationCallbackReceiver
     public void OnEnable()
     {
         // Duplicate uses CreateInstance, which calls OnEnable before m_rewards is assigned, so
-        // this loop needs m_rewards to be set at that point.
+        // Duplicate calls it again once the copied rewards are set.
         for (int i = 0; i < m_rewards.Length; i++ )
         {
             m_rewards[i].InitialiseRewards();

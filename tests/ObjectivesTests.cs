@@ -4,6 +4,21 @@ using Xunit;
 
 public class ObjectivesTests : PlayerTest
 {
+    // A game's reward, set up when its quest is enabled.
+    private class PreparedReward : QuestReward
+    {
+        public bool Ready { get; private set; }
+
+        public override void InitialiseRewards()
+        {
+            Ready = true;
+        }
+
+        public override void GrantRewards(IConstUserQuest userData)
+        {
+        }
+    }
+
     private static ObjectivesSet LoadSet()
     {
         return (ObjectivesSet)Resources.Load("Prefs/Objectives");
@@ -26,6 +41,7 @@ public class ObjectivesTests : PlayerTest
         Assert.Equal(32, TotalRequired(instance.m_objectives[0]));
         Assert.Equal(instance.m_objectives[0].m_GUID, instance.m_objectives[0].m_questInstance.UniqueID);
         Assert.NotEqual(instance.m_objectives[0].m_GUID, instance.m_objectives[1].m_GUID);
+        Assert.True(((PreparedReward)instance.m_objectives[0].m_questInstance.Rewards[0]).Ready);
 
         StringBuilder archive = new StringBuilder();
         set.StoreToJSON(instance, archive);
@@ -60,10 +76,10 @@ public class ObjectivesTests : PlayerTest
         instance.m_objectives[1].MarkedAsSkipped = true;
         Assert.True(instance.IsCompleted(quests));
 
-        // A save of a set that had one objective wipes the prefs and restores nothing.
+        // A save of a set that had one objective restores nothing and leaves the other prefs alone.
         PlayerPrefs.SetInt("coins", 5);
         Assert.Empty(LoadSet().RestoreFromJSON("daily-set", "[{skipped:False, level:1, count:0, GUID:\"old\"}]").m_objectives);
-        Assert.False(PlayerPrefs.HasKey("coins"));
+        Assert.Equal(5, PlayerPrefs.GetInt("coins", 0));
     }
 
     [Fact]
