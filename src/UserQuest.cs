@@ -762,7 +762,10 @@ public class UserQuest : IConstUserQuest
                 // Report progress asynchronously, the callback function indicates pass or fail
                 Social.Active.ReportProgress(m_quest.SocialIdentifier, m_progress, 
                                              ( result )=>{
-                                                m_reportedProgress = prog;
+                                                if (result)
+                                                {
+                                                    m_reportedProgress = prog;
+                                                }
                                                 ReportingToSocialPlatformCompleted(result);
                                              });
             }

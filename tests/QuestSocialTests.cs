@@ -48,7 +48,16 @@ public class QuestSocialTests : PlayerTest
         Frames(10);
         Assert.Equal(40, PlatformProgress()["ach.gather"]);
 
-        DemoQuestFundsDataSource.Instance.GiveFunds(60);
+        // A report that fails while the platform is offline is sent again on a later poll that reports.
+        Social.Active.offline = true;
+        DemoQuestFundsDataSource.Instance.GiveFunds(20);
+        Frames(10);
+        Social.Active.offline = false;
+        manager.ResetQuestProgress(Quest("Greet"));
+        Frames(10);
+        Assert.Equal(60, PlatformProgress()["ach.gather"]);
+
+        DemoQuestFundsDataSource.Instance.GiveFunds(40);
         Frames(10);
         Assert.Equal(QuestState.Complete, manager.GetQuestState(Quest("Gather")));
         Assert.Equal(100, PlatformProgress()["ach.gather"]);

@@ -27,9 +27,17 @@ namespace UnityEngine.SocialPlatforms
             callback(achievements);
         }
 
-        // Stores the progress for the id (completed at 100) and reports success.
+        // Host API: while set, the platform can't be reached and every report fails.
+        public bool offline { get; set; }
+
+        // Stores the progress for the id (completed at 100) and reports success; offline, it stores nothing and reports failure.
         public void ReportProgress(string id, double progress, Action<bool> callback)
         {
+            if (offline)
+            {
+                callback(false);
+                return;
+            }
             m_achievements[id] = new Achievement(id, progress);
             callback(true);
         }
