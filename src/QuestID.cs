@@ -34,8 +34,8 @@ public class QuestId : QuestElement
 
 	public override Boolean Equals(object o)
 	{
-		// The cast throws InvalidCastException when o is not a QuestId.
-		return Equals((QuestId)o);
+		// Anything that is not a QuestId compares as not equal.
+		return Equals(o as QuestId);
 	}
 
 	public Boolean Equals(QuestId compareWith)

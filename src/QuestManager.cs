@@ -445,7 +445,7 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 	{
 		if  (m_networkView != null && m_networkMode == QuestManagerMode.GameHost && IsQuestRemote(quest))
 		{
-			m_networkView.RPC("DidChangeQuestStateRPC", RPCMode.OthersBuffered,  quest);
+			m_networkView.RPC("DidChangeQuestStateRPC", RPCMode.OthersBuffered,  quest.UniqueID, (int)state);
 		}
 	}
 
@@ -1024,9 +1024,9 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 
 		foreach (KeyValuePair<IQuestDataSource, List<Type>> entry in m_dataSourceToRequirementMap)
 		{
-			// Matches when T is the registered source's runtime type or derives from it. The first
+			// Matches when the registered source's runtime type is T or derives from it. The first
 			// match in dictionary order is returned, or the default if there is none.
-			if (entry.Key.GetType().IsAssignableFrom(sourceType) && entry.Value.Contains(requirementType))
+			if (sourceType.IsAssignableFrom(entry.Key.GetType()) && entry.Value.Contains(requirementType))
 			{
 				return (T)entry.Key;
 			}
@@ -1256,7 +1256,7 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 							continue;
 						}
 
-						UserQuest userInfo = GetUserDataForQuest(trigger.OwningQuest.UniqueID);
+						UserQuest userInfo = GetUpdateableUserDataForQuest(trigger.OwningQuest);
 						// Quests below Active evaluate triggers and disablers, Active quests only their
 						// disablers, which relies on QuestState ordering. Remote quests on a client
 						// are skipped because the host decides their state.
@@ -1619,6 +1619,7 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 	/// </summary>
 	public void ResolveQuestChildren()
 	{
+		m_questChildIndex.Clear();
 		foreach (Quest quest in m_questIndex.Values)
 		{
 			for	(int j = 0; j < quest.Triggers.Length; ++j)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -132,9 +133,37 @@ public class QuestRuleTests : PlayerTest
     }
 
     [Fact]
+    public void AQuestIdIsNotEqualToOtherElements()
+    {
+        QuestTrigger trigger = Quest("Lead").Triggers[0];
+        List<QuestElement> elements = new List<QuestElement> { ScriptableObject.CreateInstance<QuestId>(), trigger };
+
+        Assert.Equal(1, elements.IndexOf(trigger));
+    }
+
+    [Fact]
+    public void ClearedProgressStartsEveryQuestAfresh()
+    {
+        GiveFunds(100);
+        m_manager.ClearProgress();
+        Frames(10);
+
+        Assert.Equal(QuestState.Active, State("Lead"));
+        Assert.Equal(QuestState.Inactive, State("AfterLead"));
+        Assert.Equal(QuestState.Active, State("Kills"));
+    }
+
+    [Fact]
     public void ARemovedQuestIsNoLongerEvaluated()
     {
         Quest lead = Quest("Lead");
+        Quest whileLead = Quest("WhileLead");
+        m_manager.RemoveQuest(whileLead);
+        Frames(10);
+        // Resetting its parent leaves the removed child out.
+        m_manager.ResetQuestProgress(lead);
+        Assert.False(m_manager.UserQuests.ContainsKey(whileLead.UniqueID));
+
         m_manager.RemoveQuest(lead);
         Frames(10);
 
