@@ -78,11 +78,10 @@ public class AssetBundleProxy : BundleProxy
                 {
                     request.Request = Bundle.Bundle.Unity5Compat_LoadAssetAsync(m_description.PrefabName, typeof(GameObject));
                 }
-                // A finished load with a null asset stays in the list and is checked again every
-                // frame without ever completing.
-                if (request.Request != null && request.Request.isDone && request.Request.asset != null)
+                // A finished load with no asset answers the callback with no instance.
+                if (request.Request != null && request.Request.isDone)
                 {
-                    GameObject instance = Instantiate(request.Request.asset) as GameObject;
+                    GameObject instance = request.Request.asset != null ? Instantiate(request.Request.asset) as GameObject : null;
                     if (request.Callback != null)
                     {
                         request.Callback(instance, request.Parameters);
@@ -101,6 +100,16 @@ public class AssetBundleProxy : BundleProxy
         }
         else if (Bundle.Error != null)
         {
+            // The bundle failed, so the waiting requests are answered with no instance.
+            List<InstantiateRequest> failed = new List<InstantiateRequest>(m_incomingRequest);
+            m_incomingRequest.Clear();
+            foreach (InstantiateRequest request in failed)
+            {
+                if (request.Callback != null)
+                {
+                    request.Callback(null, request.Parameters);
+                }
+            }
         }
     }
 }

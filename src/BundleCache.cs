@@ -106,6 +106,7 @@ public class BundleCache : MonoBehaviour
                     // cache.
                     --lEntry.RefCount;
                 }
+                lBundle.Bundle = null;
             }
             else
             {
@@ -224,15 +225,11 @@ public class BundleCache : MonoBehaviour
         }
 
         /// <summary>
-        /// Releases only once the bundle is loaded; pending references are not taken out of their
-        /// downloader here.
+        /// Releases the loaded bundle, or takes a pending reference out of its downloader.
         /// </summary>
         public void Dispose()
         {
-            if (m_bundle != null)
-            {
-                ReleaseBundle(this);
-            }
+            ReleaseBundle(this);
         }
 
         public DownloaderStates DownloadState
@@ -457,8 +454,7 @@ public class BundleCache : MonoBehaviour
                                     m_bundle.Unload(true);
                                     if(lDecrypted != null)
                                     {
-                                        // m_bundle still points at the unloaded bundle, so a
-                                        // failed async load in the next state is not caught here.
+                                        // A failed async load is reported in the next state.
                                         m_assetRequest = AssetBundle.CreateFromMemory(lDecrypted);
                                         State = DownloaderStates.WaitForBundleToLoad;
                                         Progress = 0;
@@ -544,7 +540,16 @@ public class BundleCache : MonoBehaviour
                         if (m_assetRequest.isDone)
                         {
                             m_bundle = m_assetRequest.assetBundle;
-                            State = DownloaderStates.FinalizeDwonload;
+                            if (m_bundle == null)
+                            {
+                                RemoveRequest(Path);
+                                ReportBundleDownloadError("Decryption failed - check for asserts!", ErrorCode.DecryptionError);
+                                State = DownloaderStates.Done;
+                            }
+                            else
+                            {
+                                State = DownloaderStates.FinalizeDwonload;
+                            }
                         }
                     }
                     break;
@@ -559,6 +564,12 @@ public class BundleCache : MonoBehaviour
                             ++lEntry.RefCount;
                             lRequestRef.Bundle = lEntry.m_bundle;
                             lRequestRef.IsDownloaded = true;
+                        }
+                        if (m_list.Count == 0)
+                        {
+                            // Nobody waits any more: the count goes to zero as the last release would.
+                            ++lEntry.RefCount;
+                            --lEntry.RefCount;
                         }
                     }
                     break;

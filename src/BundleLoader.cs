@@ -99,7 +99,7 @@ public class BundleLoader : MonoBehaviour, IAssetBundle
     /// </summary>
     public void Unload()
     {
-        if(Bundle.IsReady)
+        if(Bundle != null && Bundle.IsReady)
         {
             Bundle.Bundle.Unload(false);
             BundleLoaded = false;

@@ -232,6 +232,7 @@ public class BundlesManifestKeeper : MonoBehaviour {
 						if (m_loader.error == null) {
 							ReadManifesto(m_loader.text);
 						}
+						m_loader.Dispose();
 
 						m_state = States.idle;
 					}

@@ -40,14 +40,18 @@ public class BundleCacheTests : BundleTest
         IBundleReference first = BundleCache.RequestBundle("shared.zip");
         IBundleReference second = BundleCache.RequestBundle("shared.zip");
         IBundleReference left = BundleCache.RequestBundle("shared.zip");
+        IBundleReference disposed = BundleCache.RequestBundle("shared.zip");
         Assert.False(BundleCache.ReleaseBundle(left));
+        ((IDisposable)disposed).Dispose();
         Frames(6);
         Assert.Single(Log.FindAll(l => l.StartsWith("Start bundle download")));
         Assert.Same(first.Bundle, second.Bundle);
         Assert.Null(left.Bundle);
+        Assert.Null(disposed.Bundle);
         UnityEngine.Object notes = first.Bundle.LoadAsset("notes", typeof(TextAsset));
 
         Assert.True(BundleCache.ReleaseBundle(first));
+        ((IDisposable)first).Dispose();
         IBundleReference hit = BundleCache.RequestBundle("shared.zip");
         Assert.Same(second.Bundle, hit.Bundle);
         BundleCache.ReleaseBundle(second);
@@ -95,24 +99,28 @@ public class BundleCacheTests : BundleTest
     [Fact]
     public void EncryptedBundleIsOpenedWithTheHelpersKeyAndFailsWithoutIt()
     {
-        byte[] plain = File.ReadAllBytes(Zip("items", "plain.zip"));
-        byte[] encrypted;
-        using (DES des = DES.Create())
+        void Encrypt(byte[] plain, string path)
         {
-            encrypted = des.CreateEncryptor(new byte[] { 11, 22, 33, 44, 55, 66, 77, 88 }, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }).TransformFinalBlock(plain, 0, plain.Length);
-        }
-        using (ZipArchive zip = ZipFile.Open(Path.Combine(Application.streamingAssetsPath, "secret.zip"), ZipArchiveMode.Create))
-        {
-            string descriptor = "{\"name\": \"ByndleDescraptor\", \"components\": [{\"$type\": \"Decryptor\", \"Size\": " + plain.Length + "}]}";
-            using (Stream entry = zip.CreateEntry("ByndleDescraptor.prefab").Open())
+            byte[] encrypted;
+            using (DES des = DES.Create())
             {
-                entry.Write(Encoding.UTF8.GetBytes(descriptor));
+                encrypted = des.CreateEncryptor(new byte[] { 11, 22, 33, 44, 55, 66, 77, 88 }, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }).TransformFinalBlock(plain, 0, plain.Length);
             }
-            using (Stream entry = zip.CreateEntry("main.bytes").Open())
+            using (ZipArchive zip = ZipFile.Open(Path.Combine(Application.streamingAssetsPath, path), ZipArchiveMode.Create))
             {
-                entry.Write(encrypted);
+                string descriptor = "{\"name\": \"ByndleDescraptor\", \"components\": [{\"$type\": \"Decryptor\", \"Size\": " + plain.Length + "}]}";
+                using (Stream entry = zip.CreateEntry("ByndleDescraptor.prefab").Open())
+                {
+                    entry.Write(Encoding.UTF8.GetBytes(descriptor));
+                }
+                using (Stream entry = zip.CreateEntry("main.bytes").Open())
+                {
+                    entry.Write(encrypted);
+                }
             }
         }
+        Encrypt(File.ReadAllBytes(Zip("items", "plain.zip")), "secret.zip");
+        Encrypt(Encoding.UTF8.GetBytes("not a bundle"), "garbled.zip");
 
         IBundleReference locked = BundleCache.RequestBundle("secret.zip");
         Frames(12);
@@ -124,6 +132,12 @@ public class BundleCacheTests : BundleTest
         Frames(6);
         Assert.Null(opened.Error);
         Assert.Equal("sharp", ((TextAsset)opened.Bundle.LoadAsset("notes", typeof(TextAsset))).text);
+
+        // Bytes that decrypt but are no bundle fail the reference instead of leaving it waiting.
+        IBundleReference garbled = BundleCache.RequestBundle("garbled.zip");
+        Frames(6);
+        Assert.Equal("Decryption failed - check for asserts!", garbled.Error);
+        Assert.Equal(BundleCache.ErrorCode.DecryptionError, garbled.ErrorCode);
     }
 
     [Fact]
