@@ -204,7 +204,11 @@ public class HSMLoadableSceneClone : HSMLoadableBase
         base.Load(callback);
         // The existing count component is reused so repeated loads of the same proxy share one
         // counter.
-        m_sceneRefCount = m_sceneReference.GetComponent<HSMSceneRefCountClone>() ?? m_sceneReference.gameObject.AddComponent<HSMSceneRefCountClone>(); //force update our reference count each time this is triggered //the component may already exists on the bundleproxy, ensure we don't add multiple
+        m_sceneRefCount = m_sceneReference.GetComponent<HSMSceneRefCountClone>(); //force update our reference count each time this is triggered
+        if (m_sceneRefCount == null) //the component may already exists on the bundleproxy, ensure we don't add multiple
+        {
+            m_sceneRefCount = m_sceneReference.gameObject.AddComponent<HSMSceneRefCountClone>();
+        }
         m_sceneRefCount.Load(m_owningState, OnLoaded);
 
     }
@@ -256,7 +260,11 @@ public class HSMLoadableSceneShared : HSMLoadableBase
     public override void Load(BundleProxy.InstanceCreatedDelegate callback)
     {
         base.Load(callback);
-        m_sceneRefCount = m_sceneReference.GetComponent<HSMSceneRefCountShare>() ?? m_sceneReference.gameObject.AddComponent<HSMSceneRefCountShare>(); //force update our reference count each time this is triggered //the component may already exists on the bundleproxy, ensure we don't add multiple
+        m_sceneRefCount = m_sceneReference.GetComponent<HSMSceneRefCountShare>(); //force update our reference count each time this is triggered
+        if (m_sceneRefCount == null) //the component may already exists on the bundleproxy, ensure we don't add multiple
+        {
+            m_sceneRefCount = m_sceneReference.gameObject.AddComponent<HSMSceneRefCountShare>();
+        }
         m_sceneRefCount.Load(m_owningState, OnLoaded);
     }
 

@@ -102,6 +102,8 @@ public class HSMSceneRefCountClone : HSMSceneRefCountBase
     protected override void OnLoadedInstant(BundleProxy.InstanceCreatedDelegate notifyDelegate)
     {
         GameObject clone = (GameObject)GameObject.Instantiate(m_loadedInstance);
+        // The template is hidden by now, so the clone is shown as those made at load time are.
+        clone.SetActive(true);
         // Clones sit under the template's parent so they land in the same hierarchy.
         clone.transform.parent = m_loadedInstance.transform.parent;
         notifyDelegate(clone);

@@ -120,7 +120,7 @@ public class SceneManager : MonoBehaviour
 						m_downloadedBundles.Add(path);
 						goto case States.waitForBundleDownload;
 					}
-					else if(Application.CanStreamedLevelBeLoaded(m_sceneName))
+					else
 					{
 						goto case States.loadLevel;
 					}
@@ -128,7 +128,6 @@ public class SceneManager : MonoBehaviour
 				else {
 					goto case States.done;
 				}
-				break;
 			}
 			case States.waitForBundleDownload: {
 				m_processingState = States.waitForBundleDownload;
@@ -157,9 +156,10 @@ public class SceneManager : MonoBehaviour
 					m_loader = Application.LoadLevelAdditiveAsync(m_sceneName);
 				}
 				else {
-					string error = string.Format("Cannot load requested level.'{0}'\nDownload Error: '{1}'", m_sceneName, m_bundleEntry.Error);
+					string error = string.Format("Cannot load requested level.'{0}'\nDownload Error: '{1}'", m_sceneName, m_bundleEntry != null ? m_bundleEntry.Error : null);
 					Debug.LogError(error);
-					if(m_currentRequest.OnError != null)
+					// A download error was already reported while waiting for the bundle.
+					if(m_currentRequest.OnError != null && (m_bundleEntry == null || m_bundleEntry.Error == null))
 					{
 						m_currentRequest.OnError(m_currentRequest, error);
 					}

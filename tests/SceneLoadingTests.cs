@@ -23,24 +23,51 @@ public class SceneLoadingTests : BundleTest
     }
 
     [Fact]
-    public void AMissingSceneBundleIsReportedThroughOnErrorAndTheRequestEnds()
+    public void AMissingSceneOrBundleIsReportedOnceThroughOnErrorAndTheQueueGoesOn()
     {
         List<string> errors = new List<string>();
-        SceneManager.SceneLoadRequest loaded = null;
+        List<SceneManager.SceneLoadRequest> loaded = new List<SceneManager.SceneLoadRequest>();
         SceneManager.SceneLoadRequest request = new SceneManager.SceneLoadRequest
         {
             Description = new SceneDescription { Path = "nowhere.zip", SceneName = "Nowhere" },
             OnError = (r, error) => errors.Add(error),
-            OnLoaded = r => loaded = r,
+            OnLoaded = loaded.Add,
+        };
+        // A scene neither in the build nor in a bundle, queued behind the first.
+        SceneManager.SceneLoadRequest unbundled = new SceneManager.SceneLoadRequest
+        {
+            Description = new SceneDescription { SceneName = "Atlantis" },
+            OnError = (r, error) => errors.Add(error),
+            OnLoaded = loaded.Add,
         };
         SceneManager.Instance.RequestScene(request);
+        SceneManager.Instance.RequestScene(unbundled);
         Frames(15);
 
         Assert.Equal(2, errors.Count);
         Assert.StartsWith("Couldn't open file", errors[0]);
-        Assert.StartsWith("Cannot load requested level.'Nowhere'", errors[1]);
-        Assert.Same(request, loaded);
+        Assert.StartsWith("Cannot load requested level.'Atlantis'", errors[1]);
+        Assert.Equal(new[] { request, unbundled }, loaded);
         Assert.Null(request.SceneRoot);
+    }
+
+    [Fact]
+    public void AClonedSceneGivesAnOwnerArrivingAfterItsLoadAnActiveCopyToo()
+    {
+        // A cloning state adds the count to its scene proxy and loads through it.
+        Zip("forest", "cloned-forest.zip");
+        SceneBundleProxy proxy = ((GameObject)Object.Instantiate(Resources.Load("Bundles/ForestProxy"))).GetComponent<SceneBundleProxy>();
+        proxy.SceneData.Path = "cloned-forest.zip";
+        HSMSceneRefCountClone scene = proxy.gameObject.AddComponent<HSMSceneRefCountClone>();
+        List<GameObject> copies = new List<GameObject>();
+        scene.Load(ScriptableObject.CreateInstance<HSMState>(), (copy, parameters) => copies.Add(copy));
+        Frames(10);
+        scene.Load(ScriptableObject.CreateInstance<HSMState>(), (copy, parameters) => copies.Add(copy));
+
+        Assert.Equal(2, copies.Count);
+        Assert.NotSame(copies[0], copies[1]);
+        Assert.True(copies[0].activeSelf);
+        Assert.True(copies[1].activeSelf);
     }
 
     [Fact]
