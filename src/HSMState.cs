@@ -174,17 +174,16 @@ public class HSMState : ScriptableObject, IHitTarget, ILinkPoints, IHSMState
         get 
         {
 
-            // A type name that does not resolve is cleared, so the failed lookup is not tried
-            // again.
+            // A type name that does not resolve is kept, so it is found once it resolves again.
             if (!string.IsNullOrEmpty(m_logicType))
             {
                 try
                 {
                     return Type.GetType(m_logicType, true, true);
                 }
-                catch
+                catch (Exception e)
                 {
-                    m_logicType = null;
+                    Debug.LogError(e.Message);
                     return null;
                 }
             }

@@ -15,9 +15,8 @@ namespace HSMEditor
 			string[] stringValues = sV2.Split(new char[] { ',' });
 
 			var result = new UnityEngine.Vector2();
-			// Vector2 has only indices 0 and 1, so a third value reaches the indexer and throws
-			// even though the bound allows four.
-			for(int i = 0; i < stringValues.Length && i < 4; i++)
+			// Vector2 has only indices 0 and 1, so values past the second are ignored.
+			for(int i = 0; i < stringValues.Length && i < 2; i++)
 			{
 				// float.Parse follows the current culture and throws on an empty or malformed
 				// part.
