@@ -65,7 +65,7 @@ public class CameraAspectRatioProvider : CameraFrameProvider
 
         // if beyond the gap between the ratios, just do one; equal ratios leave no gap, so the side
         // of the screen's ratio picks one
-        float lerp = (wideRatio != narrowRatio) ? Mathf.Clamp01(((float)currRatio - (float)narrowRatio) / ((float)wideRatio - (float)narrowRatio)) : (currRatio < narrowRatio ? 0.0f : 1.0f);
+        float lerp = (wideRatio != narrowRatio) ? Mathf.Clamp01((currRatio - narrowRatio) / (wideRatio - narrowRatio)) : (currRatio < narrowRatio ? 0.0f : 1.0f);
 
         // Both providers must be assigned; a null reference here throws. Position is not blended,
         // only Fov, Radius, Rotation and Target.

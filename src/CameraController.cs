@@ -342,7 +342,7 @@ public class CameraController : MonoBehaviour
             // the view at once. With a positive time the call does nothing.
             if (interpTime <= 0)
             {
-                (m_providers as List<FrameInstance>).RemoveRange(0, m_providers.Count - 1);
+                m_providers.RemoveRange(0, m_providers.Count - 1);
                 UpdateCamera();
             }
             return;

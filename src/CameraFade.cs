@@ -90,7 +90,7 @@ public class CameraFade : MonoBehaviour
     { 
         // Reading or setting this before Awake runs throws, because the mesh object is created in
         // Awake.
-        get { return (LayerMask) m_meshObject.layer; } 
+        get { return m_meshObject.layer; } 
         set { m_meshObject.layer = value; } 
     }
 

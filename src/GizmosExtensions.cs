@@ -806,7 +806,7 @@ public static class GizmosExtensions
             // angle is the half-angle from the axis in degrees. angle / 90 slerps from the axis
             // toward a perpendicular, so 45 gives a 45-degree side. Only angles below 90 reach the
             // base plane.
-            Vector3 _outer = Vector3.Slerp(_normal, _arbitraryPosition, (float)angle / 90.0f);
+            Vector3 _outer = Vector3.Slerp(_normal, _arbitraryPosition, angle / 90.0f);
             
             // Length of cone side
             // Get end position of the cone base
@@ -826,9 +826,9 @@ public static class GizmosExtensions
             Gizmos.DrawRay(position, _outer.normalized * _side);
             // The four side rays run along the cone surface toward the ends of the two
             // perpendicular axes.
-            Gizmos.DrawRay(position, Vector3.Slerp(_normal, -_arbitraryPosition, (float)angle / 90.0f).normalized * _side);
-            Gizmos.DrawRay(position, Vector3.Slerp(_normal, _up, (float)angle / 90.0f).normalized * _side);
-            Gizmos.DrawRay(position, Vector3.Slerp(_normal, -_up, (float)angle / 90.0f).normalized * _side);
+            Gizmos.DrawRay(position, Vector3.Slerp(_normal, -_arbitraryPosition, angle / 90.0f).normalized * _side);
+            Gizmos.DrawRay(position, Vector3.Slerp(_normal, _up, angle / 90.0f).normalized * _side);
+            Gizmos.DrawRay(position, Vector3.Slerp(_normal, -_up, angle / 90.0f).normalized * _side);
             // The base radius is the distance from the base center to the end of the first side
             // ray.
             DrawCircle(position + _normal, direction, color, (_normal - _outer.normalized * _side).magnitude);
