@@ -69,9 +69,7 @@ public class AnimationFrameProvider : CameraFrameProvider
             Vector3 newPos = RelativeTo.transform.rotation * CameraPosition;
             Quaternion newRot = RelativeTo.transform.rotation * Quaternion.Euler(CameraRotation);
 
-            Vector3 position = newPos + RelativeTo.transform.position;
-            
-            m_frame.Position = position;
+            m_frame.Position = newPos + RelativeTo.transform.position;
             m_frame.Rotation = newRot;
             m_frame.Fov = CameraFOV;
             // Target is always cleared, so controllers blend this frame by position and never by

@@ -53,8 +53,7 @@ public class CameraFrame : ICameraFrame
         // rotation and radius 4 give position (0,0,6).
         if (frame.Target != null)
         {
-            Vector3 pos = frame.Target.Value - frame.Rotation * (Vector3.forward * frame.Radius);
-            return pos;
+            return frame.Target.Value - frame.Rotation * (Vector3.forward * frame.Radius);
         }
         else
             return frame.Position;
