@@ -38,7 +38,7 @@ public class NumberFormatter
 				// values use "0" instead.
 				bool isLessThanTen = (num < 10 && num > -10);
 
-				return isLessThanTen ? "0" : c_simpleNumberNoDecimalGrouped;
+				return isLessThanTen ? c_simpleNumberNoDecimal : c_simpleNumberNoDecimalGrouped;
 			}
 			case Format.DecimalNumber1Place:
 			{
@@ -68,7 +68,7 @@ public class NumberFormatter
 			// grouping.
 			default:
 			{
-				return "0";
+				return c_simpleNumberNoDecimal;
 			}
 		}
 	}
