@@ -32,10 +32,10 @@ public class ModalSystem : MonoSingleton<ModalSystem>
 
 	public class Context
 	{
-		public Context(GameObject root, int layerMask)
+		public Context(GameObject root, int layer)
 		{
 			CreatedModalsRoot = root;
-			LayerMask = layerMask;
+			Layer = layer;
 		}
 
 		public GameObject CreatedModalsRoot
@@ -44,7 +44,7 @@ public class ModalSystem : MonoSingleton<ModalSystem>
 			private set;
 		}
 
-		public int LayerMask
+		public int Layer
 		{
 			get;
 			private set;
@@ -191,7 +191,7 @@ public class ModalSystem : MonoSingleton<ModalSystem>
 				// input on that layer.
 				UnityHierarchyTraversal.DepthFirstAllEntities(m_instance.m_dialogRoot.transform, delegate(Transform t)
 				{
-					t.gameObject.layer = modalContext.LayerMask;
+					t.gameObject.layer = modalContext.Layer;
 				});
 
 				m_instance.m_canvas = m_instance.m_dialogRoot.GetComponentInChildren<Canvas>();
@@ -440,7 +440,7 @@ public class ModalSystem : MonoSingleton<ModalSystem>
 		// behind the dialogs.
 		m_inputBlocker.AddComponent<BoxCollider>().size = new Vector3(5000, 5000, 0);
 		m_inputBlocker.transform.parent = transform;
-		m_inputBlocker.layer = m_context.LayerMask;
+		m_inputBlocker.layer = m_context.Layer;
 
 		s_instance = this;
 	}
