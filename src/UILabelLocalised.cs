@@ -138,16 +138,16 @@ public class UILabelLocalised : MonoBehaviour
 
 	public virtual void RefreshText()
 	{
-		string test = m_args == null ? Localiser.Instance.GetString(m_textID) : Localiser.Instance.GetString(m_textID, m_args);
+		string localisedText = m_args == null ? Localiser.Instance.GetString(m_textID) : Localiser.Instance.GetString(m_textID, m_args);
 
 		if(m_forceUppercase)
 		{
-			test = test.ToUpper();
+			localisedText = localisedText.ToUpper();
 		}
 
 		if (m_unityLabel != null)
         {
-			m_unityLabel.text = test;
+			m_unityLabel.text = localisedText;
         }
     }
 
