@@ -57,8 +57,8 @@ public class EntityPoolModel : ScriptableObject {
         /// </summary>
         public EntityPoolItem(PrefabResource prefabResource) {
             m_prefabResource = prefabResource;
-            m_capacity = 10;
-            m_increment = 5;
+            m_capacity = EntityManagerSettings.DefaultCapacity;
+            m_increment = EntityManagerSettings.DefaultIncrement;
         }
 
         public EntityPoolItem(PrefabResource prefabResource, int capacity, int increment) {
