@@ -74,6 +74,6 @@ public class NestedPrefabSerialInstantiater : MonoSingleton<NestedPrefabSerialIn
 		}
     }
 
-    private const float c_maxTimeForInstantiations = 0.033333335f;
+    private const float c_maxTimeForInstantiations = 1f/30f;
     private Queue<InstData> m_queue = new Queue<InstData>();
 }               // NestedPrefabSerialInstantiater
