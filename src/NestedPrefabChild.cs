@@ -413,7 +413,7 @@ public class NestedPrefabChild : MonoBehaviour
                 }
             }
 
-            return (castedValue != null) ? (Object)castedValue : null;
+            return (castedValue != null) ? castedValue : null;
         }
 
         // Types not listed here are set to null.
