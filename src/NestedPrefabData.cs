@@ -54,7 +54,6 @@ public class NestedPrefabData
     public GameObject Instantiate(Transform parent, bool useEntityManager)
     {
         GameObject instance = null;
-        string path = (parent != null) ? parent.name : "unknown";
 
         GameObject prefab = null;
         if (m_resource != null && !string.IsNullOrEmpty(m_resource.ResourcePath))
