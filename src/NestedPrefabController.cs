@@ -47,10 +47,10 @@ public class NestedPrefabController : MonoBehaviour
     {
         m_transform = this.transform;
         
-        NestedPrefabChild[] t_childTransforms = GetComponentsInChildren<NestedPrefabChild>();
+        NestedPrefabChild[] nestedChildren = GetComponentsInChildren<NestedPrefabChild>();
         // Removes children left over in the saved hierarchy so they are not duplicated when
         // recreated.
-        if (t_childTransforms.Length > 1 || (t_childTransforms.Length == 1 && t_childTransforms[0].gameObject != gameObject))
+        if (nestedChildren.Length > 1 || (nestedChildren.Length == 1 && nestedChildren[0].gameObject != gameObject))
         {
             ClearChildren();
         }
