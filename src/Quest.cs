@@ -266,12 +266,12 @@ public class Quest : ScriptableObject, ISerializationCallbackReceiver
 
         // Duplicate copies every element and reward array, the identifiers, the evaluate modes,
         // ResetOnActivation and the progress count.
-        newQuest.m_triggers = InstantiateElements(m_triggers, newQuest) as QuestTrigger[];
-        newQuest.m_disablers = InstantiateElements(m_disablers, newQuest) as QuestTrigger[];
-        newQuest.m_triggerRewards = InstantiateElements(m_triggerRewards, newQuest) as QuestReward[];
-        newQuest.m_completeRequirements = InstantiateElements(m_completeRequirements, newQuest) as QuestCompletionRequirement[];
-        newQuest.m_failRequirements = InstantiateElements(m_failRequirements, newQuest) as QuestCompletionRequirement[];
-        newQuest.m_rewards = InstantiateElements(m_rewards, newQuest) as QuestReward[];
+        newQuest.m_triggers = InstantiateElements(m_triggers, newQuest);
+        newQuest.m_disablers = InstantiateElements(m_disablers, newQuest);
+        newQuest.m_triggerRewards = InstantiateElements(m_triggerRewards, newQuest);
+        newQuest.m_completeRequirements = InstantiateElements(m_completeRequirements, newQuest);
+        newQuest.m_failRequirements = InstantiateElements(m_failRequirements, newQuest);
+        newQuest.m_rewards = InstantiateElements(m_rewards, newQuest);
         newQuest.m_identifiers = m_identifiers.Clone() as QuestId[];
 
         newQuest.m_triggerEvaluateMode = m_triggerEvaluateMode;

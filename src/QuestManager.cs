@@ -1117,7 +1117,7 @@ public class QuestManager : MonoSingleton<QuestManager>, IQuestProgressDataSourc
 			if (trigger.TargetQuest == triggerQuest )
 			{
 				T quest = (T)trigger.OwningQuest;
-				if (quest != null && !retList.Contains((T)trigger.OwningQuest))
+				if (quest != null && !retList.Contains(quest))
 				{
 					retList.Add(quest);
 				}
