@@ -414,7 +414,7 @@ public class HSMState : ScriptableObject, IHitTarget, ILinkPoints, IHSMState
                 // ParentState is an HSMState and non-null.
                 if (((HSMState)ParentState).GUIDString == link.DestinationEntity)
                 {
-                    runtimeLink = new HSMRuntimeLink(link.SourceLinkPoint, link.DestinationLinkPoint, (HSMState)ParentState);
+                    runtimeLink = new HSMRuntimeLink(link.SourceLinkPoint, link.DestinationLinkPoint, ParentState);
                 }
                 HSMRefPair refPair;
                 if (runtimeLink == null && templateRefToStateMap.TryGetValue(link.DestinationEntity, out refPair))

@@ -101,7 +101,7 @@ public abstract class HSMStateBehaviour : MonoBehaviour, HSM.IState {
 
     #region HSM Functions
     public void BindToState(IHSMState state) {
-        m_state = state as IHSMState;
+        m_state = state;
     }
 
     public void UnbindState() {

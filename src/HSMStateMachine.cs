@@ -76,7 +76,7 @@ public class HSMStateMachine : MonoBehaviour {
         resultString = resultString + state.name;
 
         for (int j = 0; j < state.ActiveStates.Count; j++) {
-            ListCurrentStates((IHSMState)state.ActiveStates[j], nrIndents + 1, ref resultString);
+            ListCurrentStates(state.ActiveStates[j], nrIndents + 1, ref resultString);
         }
     }
 
