@@ -86,7 +86,6 @@ public class CachedResource : PrefabResource
         if (m_loadedResource == null) 
             Load();
 
-        GameObject instance = EntityManager.Spawn(m_loadedResource, position, orientation);
-        return instance;
+        return EntityManager.Spawn(m_loadedResource, position, orientation);
     }
 }

@@ -62,8 +62,7 @@ public abstract class HSMStateBehaviour : MonoBehaviour, HSM.IState {
 
     private static System.Type ConvertType(string inString) {
         try {
-            System.Type autoSetProvider = System.Type.GetType(inString); 
-            return autoSetProvider;
+            return System.Type.GetType(inString);
         }
         catch {}
 
@@ -74,8 +73,7 @@ public abstract class HSMStateBehaviour : MonoBehaviour, HSM.IState {
         try {
             // Enum names are matched case-insensitively; a parse failure yields null and the
             // caller falls back to the default.
-            object enumVal = System.Enum.Parse(enumType, inString, true);
-            return enumVal;
+            return System.Enum.Parse(enumType, inString, true);
         }
         catch {}
 

@@ -17,8 +17,6 @@ public class HSMStateMethods {
 
     public HSMStateMethods(IState logicState) {
         if (logicState != null) {
-            Type type = logicState.GetType();
-
             StateEnter = BindStateFunc(logicState.StateEnter);
             StateUpdate = BindStateFunc(logicState.StateUpdate);
             StateFixedUpdate = BindStateFunc(logicState.StateFixedUpdate);

@@ -64,8 +64,7 @@ public class HSMStateRef : Drawable, IHitTarget, ILinkPoints, System.ICloneable 
     /// GUID, so call RegenerateGUID if the copy must stay distinct.
     /// </summary>
     public object Clone() {
-        object clone = base.MemberwiseClone();
-        return clone;
+        return base.MemberwiseClone();
     }
     #endregion
 
