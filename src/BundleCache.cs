@@ -155,8 +155,8 @@ public class BundleCache : MonoBehaviour
                 m_manifestKeeper = FindObjectOfType(typeof(BundlesManifestKeeper)) as BundlesManifestKeeper;
                 if (m_manifestKeeper == null)
                 {
-                    GameObject lDownloaderContainer = new GameObject("BundlesManifestKeeper");
-                    m_manifestKeeper = lDownloaderContainer.AddComponent<BundlesManifestKeeper>();
+                    GameObject lManifestKeeperContainer = new GameObject("BundlesManifestKeeper");
+                    m_manifestKeeper = lManifestKeeperContainer.AddComponent<BundlesManifestKeeper>();
                 }
             }
             return m_manifestKeeper;

@@ -230,7 +230,7 @@ public class BundlesManifestKeeper : MonoBehaviour {
 				if (m_loader != null) {
 					if(m_loader.isDone) {	// Manifest recieved
 						if (m_loader.error == null) {
-							ReadManifesto(m_loader.text);
+							ReadManifest(m_loader.text);
 						}
 						m_loader.Dispose();
 
@@ -252,7 +252,7 @@ public class BundlesManifestKeeper : MonoBehaviour {
 		return bundleEntry.isDone || bundleEntry.error != null;
 	}
 
-	private void ReadManifesto(string xmlData) {
+	private void ReadManifest(string xmlData) {
 		if (xmlData != null && xmlData.Length > 0) {
 			StringReader stringReader = new StringReader(xmlData);
 			XmlReaderSettings readerSettings = new XmlReaderSettings();

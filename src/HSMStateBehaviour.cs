@@ -33,9 +33,9 @@ public abstract class HSMStateBehaviour : MonoBehaviour, HSM.IState {
 
     #region Convertion methods
     private static object ConvertFloat(string inString) {
-        float intVal;
-        if (float.TryParse(inString, out intVal)) {
-            return intVal;
+        float floatVal;
+        if (float.TryParse(inString, out floatVal)) {
+            return floatVal;
         }
         return null;
     }
