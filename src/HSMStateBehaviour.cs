@@ -33,9 +33,9 @@ public abstract class HSMStateBehaviour : MonoBehaviour, HSM.IState {
 
     #region Convertion methods
     private static object ConvertFloat(string inString) {
-        float intVal;
-        if (float.TryParse(inString, out intVal)) {
-            return intVal;
+        float floatVal;
+        if (float.TryParse(inString, out floatVal)) {
+            return floatVal;
         }
         return null;
     }
@@ -62,8 +62,7 @@ public abstract class HSMStateBehaviour : MonoBehaviour, HSM.IState {
 
     private static System.Type ConvertType(string inString) {
         try {
-            System.Type autoSetProvider = System.Type.GetType(inString); 
-            return autoSetProvider;
+            return System.Type.GetType(inString);
         }
         catch {}
 
@@ -74,8 +73,7 @@ public abstract class HSMStateBehaviour : MonoBehaviour, HSM.IState {
         try {
             // Enum names are matched case-insensitively; a parse failure yields null and the
             // caller falls back to the default.
-            object enumVal = System.Enum.Parse(enumType, inString, true);
-            return enumVal;
+            return System.Enum.Parse(enumType, inString, true);
         }
         catch {}
 
@@ -101,7 +99,7 @@ public abstract class HSMStateBehaviour : MonoBehaviour, HSM.IState {
 
     #region HSM Functions
     public void BindToState(IHSMState state) {
-        m_state = state as IHSMState;
+        m_state = state;
     }
 
     public void UnbindState() {
