@@ -61,11 +61,10 @@ namespace Elvevik.iAP
 	                //Grab the attributes of the current node, and build a product object with them
 		            T product = new T();
 		
-		            Product p = (Product)product;
-		            p.ProductIdentifier  = GetAttributeValue(pr, "@ProductId");
+		            product.ProductIdentifier  = GetAttributeValue(pr, "@ProductId");
 		            // A product with no ProductId is logged and still added, with a null
 		            // identifier.
-		            if (p.ProductIdentifier == null)
+		            if (product.ProductIdentifier == null)
 		            {
 		                Debug.LogWarning("ProductID is missing!");
 		            }
