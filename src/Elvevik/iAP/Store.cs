@@ -143,15 +143,15 @@ namespace Elvevik.iAP
 		{
 			// A working copy: matched products are taken out of it, and whatever remains was not
 			// returned by the store.
-			List<Product> productsTadaa = new List<Product>();
-			productsTadaa.AddRange(m_products);
+			List<Product> unmatchedProducts = new List<Product>();
+			unmatchedProducts.AddRange(m_products);
 			
 			//Add product information that we couldn't get from the xml file.
 			foreach(Product info in receivedProducts)
 			{
 				var def = info;
 				//Find the correct product using LINQ. 
-				Product found = productsTadaa.FirstOrDefault(f => f.ProductIdentifier.Equals(def.ProductIdentifier, StringComparison.CurrentCultureIgnoreCase));
+				Product found = unmatchedProducts.FirstOrDefault(f => f.ProductIdentifier.Equals(def.ProductIdentifier, StringComparison.CurrentCultureIgnoreCase));
 				if(found != null)
 				{
 					//Then, add that information onto it.
@@ -161,13 +161,13 @@ namespace Elvevik.iAP
 					found.CurrencySymbol = def.CurrencySymbol;
 					found.CurrencyCode = def.CurrencyCode;
 					found.FormattedPrice = def.FormattedPrice;
-					productsTadaa.Remove(found);
+					unmatchedProducts.Remove(found);
 				}
 			}
 			
-			if(productsTadaa.Count > 0)
+			if(unmatchedProducts.Count > 0)
 			{
-				foreach(Product rem in productsTadaa)
+				foreach(Product rem in unmatchedProducts)
 				{					
 					LogEvent("Product not found, removing : " + rem.ToString());
 					m_lastError += " " + rem.ProductIdentifier;
